@@ -1,0 +1,88 @@
+using System;
+using System.Data;
+
+namespace TORVIRIA.IO
+{
+    /// <summary>
+    /// Helperclass to convert some structures to RichTextBoxFormatString.
+    /// </summary>
+    public class Rtf
+    {
+        private enum BorderTypes
+        {
+            SingleBorder, DottedBorder, DoubleBorder, DashedBorder, None
+        }
+        
+        private static int ConvertCmToTwips(double cm) => (int)Math.Floor( 3657.6 );
+        
+        /// <summary>
+        /// Wraps the body in the RTF document group. The closing brace pairs with the opening
+        /// "{\rtf1", so the body must keep its own braces balanced.
+        /// </summary>
+        private static string RtfHeaderFooter(string Content) => "{\\rtf1\\ansi\\deff0\r\n" + Content + "}" ;
+
+        private static string RtfBorderType(BorderTypes Border)
+        {
+            switch (Border)
+            {
+                case BorderTypes.SingleBorder:
+                    return "\r\n\\clbrdrt\\brdrs\\clbrdrl\\brdrs\\clbrdrb\\brdrs\\clbrdrr\\brdrs";
+                case BorderTypes.DashedBorder:
+                    return "\r\n\\clbrdrt\\brdrdash\\clbrdrl\\brdrdash\\clbrdrb\\brdrdash\\clbrdrr\\brdrdash";
+                case BorderTypes.DottedBorder:
+                    return "\r\n\\clbrdrt\\brdrdot\\clbrdrl\\brdrdot\\clbrdrb\\brdrdot\\clbrdrr\\brdrdot";
+                case BorderTypes.DoubleBorder:
+                    return "\r\n\\clbrdrt\\brdrdb\\clbrdrl\\brdrdb\\clbrdrb\\brdrdb\\clbrdrr\\brdrdb";
+                default:
+                    return string.Empty;
+            }
+        }
+
+        private static string RtfTableRow(string Content, BorderTypes Border = BorderTypes.None)
+        {
+            // \trowd resets row properties and \row ends the row, so every cell of a row must sit
+            // between them.
+            return "\r\n\\trowd\\tgraph144" + Content + "\r\n\\row" ;
+        }
+
+        private static string RtfCell(string Content, string Format = "")
+        {
+            // The space after Format ends any control word, so cell text that starts with a letter
+            // is not read as part of it.
+            return "\r\n\\intbl" + Format + " " + Content + "\\cell\\pard" ;
+        }
+        
+        /// <summary>
+        /// Writes one header row from the column captions, then one row per data row in table
+        /// order. A table with no rows yields just the header row.
+        /// </summary>
+        public static string ConvertTableToRtf(DataTable Table)
+        {
+            string RawReturn = string.Empty;
+            string RawHeader = string.Empty;
+
+            foreach( DataColumn Col in Table.Columns)
+            {
+                RawHeader += RtfCell(Col.Caption, "\b");
+            }
+
+            RawReturn += RtfTableRow(RawHeader, BorderTypes.SingleBorder);
+                
+            foreach(DataRow Row in Table.Rows)
+            {
+                string RowContent = string.Empty;
+
+                foreach (DataColumn Col in Table.Columns)
+                {
+                    // DBNull values become empty cells, because DBNull.ToString() returns an empty
+                    // string.
+                    RowContent += RtfCell(Row[Col].ToString());
+                }
+
+                RawReturn += RtfTableRow(RowContent, BorderTypes.SingleBorder);
+            }
+
+            return RtfHeaderFooter(RawReturn);
+        }
+    }
+}
