@@ -4,7 +4,7 @@ using System.Threading;
 using TORVIRIA.Library;
 using Xunit;
 
-namespace TORVIRIA.Tests
+namespace Tests
 {
     public class DataTests
     {

@@ -1,7 +1,7 @@
 using System;
 using TORVIRIA.Library;
 
-namespace TORVIRIA.Tests
+namespace Tests
 {
     /// <summary>
     /// Connections to the local MariaDB that .ci/run starts; the environment may point them elsewhere.

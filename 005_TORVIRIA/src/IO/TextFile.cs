@@ -17,7 +17,7 @@ namespace TORVIRIA.IO
             List<string> Content = new List<string>();
             // Uses the system ANSI code page unless a byte-order mark names another encoding,
             // because BOM detection is on.
-            using (StreamReader StreamReaderObj= new StreamReader(File.OpenRead(FileName), System.Text.Encoding.Default, true))
+            using (StreamReader StreamReaderObj= new StreamReader(System.IO.File.OpenRead(FileName), System.Text.Encoding.Default, true))
             {
                 string RawLine;
 
@@ -39,7 +39,7 @@ namespace TORVIRIA.IO
             string Content = string.Empty;
             // Every line, including the last, ends in CRLF whatever the file used. An empty file
             // gives an empty string.
-            using (StreamReader StreamReaderObj = new StreamReader(File.OpenRead(FileName), System.Text.Encoding.Default, true))
+            using (StreamReader StreamReaderObj = new StreamReader(System.IO.File.OpenRead(FileName), System.Text.Encoding.Default, true))
             {
                 string RawLine;
 

@@ -63,7 +63,7 @@ namespace TORVIRIA.GUI.WPF
 			this.ContentText.TextAlignment = TextAlignment.Left;
 			this.ContentText.Margin = new Thickness(0, 2, 5, 2);
 			// A zero-depth white shadow with blur 5 gives the caption a soft glow on every side.
-			this.ContentText.Effect = new DropShadowEffect { RenderingBias = RenderingBias.Quality, ShadowDepth = 0, Direction = 0, BlurRadius = 5, Color = Colors.White };
+			this.ContentText.Effect = new DropShadowEffect { RenderingBias = RenderingBias.Quality, ShadowDepth = 0, Direction = 0, BlurRadius = 5, Color = System.Windows.Media.Colors.White };
 			this.ContentGrid.Children.Add(this.ContentText);
 			Grid.SetColumn(this.ContentText, 1);
 

@@ -10,8 +10,7 @@ namespace TORVIRIA.GUI.WPF.Dialogs
     public partial class PrintForm : Window
     {
         /// <summary>
-        /// Loads the XAML layout, which creates the public Printform field holding the PrintRecords
-        /// control.
+        /// Loads the XAML layout, which creates the public Printform field holding the PrintControl.
         /// </summary>
         public PrintForm()
         {
