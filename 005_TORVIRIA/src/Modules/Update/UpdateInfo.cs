@@ -33,15 +33,14 @@ namespace TORVIRIA.Modules.Update {
         public int VersionRevision { get; set; }
         public int VersionBuild { get; set; }
 
+        [System.Xml.Serialization.XmlIgnore]
         public Version Version {
             get { return this.VersionBuild >= 0 && this.VersionMinor >= 0 && this.VersionRevision >= 0 && this.VersionMajor >= 0 ? new Version(this.VersionMajor, this.VersionMinor, this.VersionBuild, this.VersionRevision) : new Version(0, 0, 0, 0); }
             set { 
-                // A Version built with only two parts reports Build and Revision as -1, which
-                // makes the getter return 0.0.0.0.
                 this.VersionMajor = value.Major;
-                this.VersionRevision = value.Revision;
+                this.VersionRevision = Math.Max(value.Revision, 0);
                 this.VersionMinor = value.Minor;
-                this.VersionBuild = value.Build;
+                this.VersionBuild = Math.Max(value.Build, 0);
             }
         }
 
