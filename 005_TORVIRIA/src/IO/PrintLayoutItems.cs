@@ -79,10 +79,9 @@ namespace TORVIRIA.IO
 
             ItemToAdd.Parent = this;
 
-            // The index equals the current count, so new items sort after existing items that
-            // share their ZIndex. After a Remove the count shrinks, and a later Add can reuse an
-            // index that is still taken.
-            ItemToAdd.LayoutIndex = InternalList.LongCount();
+            // The index follows the highest one in use, so new items sort after existing items
+            // that share their ZIndex, also after a Remove.
+            ItemToAdd.LayoutIndex = InternalList.Select(Item => Item.LayoutIndex + 1).DefaultIfEmpty(0).Max();
 
             bool _Result = InternalList.Add(ItemToAdd);
 

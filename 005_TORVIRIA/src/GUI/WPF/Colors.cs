@@ -97,7 +97,7 @@ namespace TORVIRIA.GUI.WPF
         
         public static class Chocolate
         {
-            static public Color Light { get { return GetColorFromHex("c9b96e"); } }
+            static public Color Light { get { return GetColorFromHex("e9b96e"); } }
             static public Color Normal { get { return GetColorFromHex("c17d11"); } }
             static public Color Dark  { get { return GetColorFromHex("8f5902"); } }
         }

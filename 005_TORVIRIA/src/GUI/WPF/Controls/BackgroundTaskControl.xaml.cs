@@ -254,11 +254,10 @@ namespace TORVIRIA.GUI.WPF.Controls
 
             // ansonsten erhöhen wir den Wert des Fortschritts
 
-            if(ProgressBar.IsIndeterminate == true)
-            {
-                ProgressBar.Maximum = 100;
-                ProgressBar.IsIndeterminate = false;
-            }
+            // Real progress runs from 0 to 100, whether the bar was indeterminate or still in the
+            // start-up animation (0 to 1).
+            ProgressBar.Maximum = 100;
+            ProgressBar.IsIndeterminate = false;
 
             ProgressBar.Value = e.ProgressPercentage;
 

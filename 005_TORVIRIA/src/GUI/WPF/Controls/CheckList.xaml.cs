@@ -443,17 +443,16 @@ namespace TORVIRIA.GUI.WPF.Controls
 			}
 	
 			/// <summary>
-			/// Passing false for _NotifyIsCheckedChanged turns off notification and leaves it off.
-			/// Every later toggle of this item stays silent until a call passes true again.
+			/// Passing false for _NotifyIsCheckedChanged silences this one change only; later
+			/// toggles of this item notify again.
 			/// </summary>
 			public void SetCheckedStatus(bool isChecked, bool _NotifyIsCheckedChanged = true)
 			{
 				if (VorderGrund.IsChecked == isChecked)
 					return;
-				// NotifiyCheckedChanged is only set here, after the early return. A call that
-				// finds no change leaves the previous notify setting in place.
 				this.NotifiyCheckedChanged = _NotifyIsCheckedChanged;
 				VorderGrund.IsChecked = isChecked;
+				this.NotifiyCheckedChanged = true;
 			}
 	
 			bool NotifiyCheckedChanged = true;

@@ -192,6 +192,15 @@ namespace TORVIRIA.GUI.WPF.Controls
             SetColorString(SelectedColorString);
         }
 
+        /// <summary>
+        /// A colour picked in the box becomes SelectedColor; a cleared selection changes nothing.
+        /// </summary>
+        private void cbColor_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (cbColor.SelectedItem is ColorPickerInfo)
+                SelectedColor = ((ColorPickerInfo)cbColor.SelectedItem).Color;
+        }
+
         private void btnCustom_Click(object sender, RoutedEventArgs e)
         {
             System.Windows.Forms.ColorDialog cDialog = new System.Windows.Forms.ColorDialog();

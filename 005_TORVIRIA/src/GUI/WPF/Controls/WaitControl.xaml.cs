@@ -190,14 +190,11 @@ namespace TORVIRIA.GUI.WPF.Controls
 
         void backgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
-            // Real progress replaces the fake animation; the first report switches the bar to a
-            // range of 0 to 100.
+            // Real progress replaces the fake animation and runs from 0 to 100, whether the bar
+            // was indeterminate or still in the start-up animation (0 to 1).
             StopIsIndeterminateAnimation();
-            if (ProgressBar.IsIndeterminate)
-            {
-                ProgressBar.Maximum = 100;
-                ProgressBar.IsIndeterminate = false;
-            }
+            ProgressBar.Maximum = 100;
+            ProgressBar.IsIndeterminate = false;
             ProgressBar.Value = e.ProgressPercentage;
 
             Refresh();
