@@ -63,7 +63,7 @@ namespace TORVIRIA.IO
 
             foreach( DataColumn Col in Table.Columns)
             {
-                RawHeader += RtfCell(Col.Caption, "\b");
+                RawHeader += RtfCell(Col.Caption, "\\b");
             }
 
             RawReturn += RtfTableRow(RawHeader, BorderTypes.SingleBorder);
@@ -76,7 +76,8 @@ namespace TORVIRIA.IO
                 {
                     // DBNull values become empty cells, because DBNull.ToString() returns an empty
                     // string.
-                    RowContent += RtfCell(Row[Col].ToString());
+                    // \b0 ends the header's bold, which would otherwise carry on into the data.
+                    RowContent += RtfCell(Row[Col].ToString(), "\\b0");
                 }
 
                 RawReturn += RtfTableRow(RowContent, BorderTypes.SingleBorder);

@@ -97,6 +97,12 @@ namespace TORVIRIA.Modules.Networking
                 return;
             }
 
+            // Stop closes the stream, which ends the wait without a client; the server stays stopped.
+            if (this.ServerStream == null)
+            {
+                return;
+            }
+
             try
             {
                 if (ConnectionWaitHandle != null)

@@ -96,7 +96,8 @@ namespace TORVIRIA.Modules.Networking
 
             // Start then calls itself once for every client, so each connection adds one level of
             // stack depth.
-            if (!DisconnectRequested || !BThread.CancellationPending)
+            // Stops after this client when Disconnect or the worker's cancellation was asked for.
+            if (!DisconnectRequested && (BThread == null || !BThread.CancellationPending))
             {
                 //accept the next client
                 Start(ResultCalculation);

@@ -1,0 +1,110 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Net.NetworkInformation;
+using System.Threading;
+using System.Threading.Tasks;
+using TORVIRIA.Modules.Networking;
+using Xunit;
+
+namespace Tests
+{
+    public class NetworkingTests
+    {
+        private static object Exchange(TCPSocketClient client, object message)
+        {
+            object answer = null;
+            client.DataReceived += (data, id) => answer = data;
+            client.SendData(message);
+            return answer;
+        }
+
+        [Fact]
+        public void TcpServerAnswersTheClientAndStopsAfterDisconnect()
+        {
+            var server = new TCPSocketServer();
+            object received = null;
+            Task serving = Task.Run(() => server.Start((object message, out object answer) =>
+            {
+                received = message;
+                answer = "Antwort auf " + message;
+                server.Disconnect();
+            }));
+
+            object reply = Exchange(new TCPSocketClient("127.0.0.1", server.ServerPort), "Hallo");
+
+            Assert.Equal("Hallo", received);
+            Assert.Equal("Antwort auf Hallo", reply);
+            Assert.True(serving.Wait(TimeSpan.FromSeconds(10)));
+        }
+
+        [Fact]
+        public void TcpServerInAWorkerStopsAfterCancelAndTheNextClient()
+        {
+            var server = new TCPSocketServer();
+            var worker = new BackgroundWorker { WorkerSupportsCancellation = true };
+            var stopped = new ManualResetEventSlim();
+            RunWorkerCompletedEventArgs completed = null;
+            worker.DoWork += (s, e) => server.Start((object message, out object answer) => answer = (int)message + 1, worker);
+            worker.RunWorkerCompleted += (s, e) => { completed = e; stopped.Set(); };
+            worker.RunWorkerAsync();
+
+            Assert.Equal(2, Exchange(new TCPSocketClient("127.0.0.1", server.ServerPort), 1));
+            worker.CancelAsync();
+            Assert.False(stopped.Wait(TimeSpan.FromMilliseconds(300)));
+            Assert.Equal(3, Exchange(new TCPSocketClient("127.0.0.1", server.ServerPort), 2));
+
+            Assert.True(stopped.Wait(TimeSpan.FromSeconds(10)));
+            Assert.Null(completed.Error);
+        }
+
+        [Fact]
+        public void NamedPipeServerAnswersTheClient()
+        {
+            string name = "NetworkingTests" + Guid.NewGuid().ToString("N");
+            var server = new NamedPipeServer(name);
+            server.DataReceived += (s, e) => e.AnswerMessage = ((string)e.ReceivedMessage).ToUpper();
+            server.Start();
+            try
+            {
+                var client = new NamedPipeClient(name, ".");
+                object answer = null;
+                client.DataReceived += (data, id) => answer = data;
+
+                Assert.True(client.SendData("flüstern"));
+                Assert.Equal("FLÜSTERN", answer);
+                Assert.False(new NamedPipeClient(name + "x", ".").SendData("niemand"));
+            }
+            finally { server.Stop(); }
+        }
+
+        [Fact]
+        public void StreamStringCarriesTextsLongerThanOneChunk()
+        {
+            string text = string.Concat(Enumerable.Repeat("Grüße aus der Leitung. ", 40));
+            var stream = new MemoryStream();
+            var writer = new CommonNetworking.StreamString(stream);
+
+            writer.WriteString(text);
+            writer.WriteString("");
+            stream.Position = 0;
+            var reader = new CommonNetworking.StreamString(stream);
+
+            Assert.Equal(text, reader.ReadString());
+            Assert.Equal("", reader.ReadString());
+        }
+
+        [Fact]
+        public void PortsWellKnownAndUnusedPrivate()
+        {
+            Assert.True(TCPSocket.IsPortWellKnown(3306));
+            Assert.False(TCPSocket.IsPortWellKnown(3307));
+
+            int port = TCPSocket.GetUnusedPrivatePort();
+            Assert.InRange(port, 49152, 65535);
+            Assert.False(TCPSocket.IsPortInUse(port));
+            Assert.DoesNotContain(port, IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections().Select(c => c.LocalEndPoint.Port));
+        }
+    }
+}
