@@ -13,6 +13,14 @@ namespace TORVIRIA.External.File.Writer
 {
     public static class Excel
     {
+        /// <summary>
+        /// Asks the user to free the file; true when the writer should try again. A method of its
+        /// own, so the writers need WPF only when a file is blocked.
+        /// </summary>
+        private static bool AskForWriteAccess(string FileName)
+        {
+            return System.Windows.MessageBox.Show(string.Format("Bitte schließen Sie die folgende Datei bzw. gewährleisten Sie den Schreibzugriff darauf.\r\n\r\n  {0}",FileName), "Kein Schreibzugriff", System.Windows.MessageBoxButton.OKCancel, System.Windows.MessageBoxImage.Error) == System.Windows.MessageBoxResult.OK;
+        }
 
         /// <summary>
         /// throwExceptionInstead only matters when FileHandlingEnabled is true; otherwise an
@@ -64,7 +72,7 @@ namespace TORVIRIA.External.File.Writer
                         }
 
                     }
-                } while (fileisNotWritable && System.Windows.MessageBox.Show(string.Format("Bitte schließen Sie die folgende Datei bzw. gewährleisten Sie den Schreibzugriff darauf.\r\n\r\n  {0}",FileName), "Kein Schreibzugriff", System.Windows.MessageBoxButton.OKCancel, System.Windows.MessageBoxImage.Error) == System.Windows.MessageBoxResult.OK);
+                } while (fileisNotWritable && AskForWriteAccess(FileName));
 
                 // If the user cancelled the write-access prompt, nothing is written and the method
                 // returns without telling the caller.
@@ -161,7 +169,7 @@ namespace TORVIRIA.External.File.Writer
             }
             // Multidimensionaler Bereich = gesamter Tabellenbereich
 
-            var tbl = workSheet.Tables.Add(new ExcelAddress(workSheet.Dimension.Start.Row, workSheet.Dimension.Start.Column, workSheet.Dimension.End.Row, workSheet.Dimension.End.Column), "Table" + TORVIRIA.IO.Crypt.RandomString(10, "ABCEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz1234567890"));
+            var tbl = workSheet.Tables.Add(workSheet.Cells[workSheet.Dimension.Start.Row, workSheet.Dimension.Start.Column, workSheet.Dimension.End.Row, workSheet.Dimension.End.Column], "Table" + TORVIRIA.IO.Crypt.RandomString(10, "ABCEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz1234567890"));
 
             tbl.ShowHeader = true;
             tbl.ShowFilter = true;
@@ -263,7 +271,7 @@ namespace TORVIRIA.External.File.Writer
                     }
 
                 }
-            } while (fileisNotWritable && System.Windows.MessageBox.Show(string.Format("Bitte schließen Sie die folgende Datei bzw. gewährleisten Sie den Schreibzugriff darauf.\r\n\r\n  {0}",FileName), "Kein Schreibzugriff", System.Windows.MessageBoxButton.OKCancel, System.Windows.MessageBoxImage.Error) == System.Windows.MessageBoxResult.OK);
+            } while (fileisNotWritable && AskForWriteAccess(FileName));
 
             if (fileisNotWritable) return;
 

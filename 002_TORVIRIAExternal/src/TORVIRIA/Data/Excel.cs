@@ -162,7 +162,7 @@ namespace TORVIRIA.Data
                     // path so the same file is tried again without a new dialog.
                     if (!lastErrorExists) result = TORVIRIA.IO.File.GetFileNameResult("xlsx",
                          "Unterstützte Dateitypen|*.xlsx;*.xltx;*.xml|Excel-Arbeitsmappe (*.xlsx)|*.xlsx|Excel-Xml-Dateien (*.xml)|*.xml|Excel-Vorlage (*.xltx)|*.xltx",
-                         TORVIRIA.IO.File.DialogType.Save,
+                         TORVIRIA.IO.File.DialogType.SaveFile,
                          System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal));
 
                     // Cancelling the dialog returns false before any file is touched.
@@ -253,10 +253,11 @@ namespace TORVIRIA.Data
                         }
                     }
                 } while (!saveSuccess);
+
+                // A fallback name replaces FileName, so the file opened below is the one written.
+                FileName = fileName;
             }
 
-            // When a fallback name was used, FileName still holds the original path, so that is
-            // the file opened here.
             if (OpenAfterSave)
             {
                 System.Diagnostics.ProcessStartInfo info = new System.Diagnostics.ProcessStartInfo(FileName);
@@ -299,7 +300,7 @@ namespace TORVIRIA.Data
                 {
                     if (!lastErrorExists) result = TORVIRIA.IO.File.GetFileNameResult("xlsx",
                          "Unterstützte Dateitypen|*.xlsx;*.xltx;*.xml|Excel-Arbeitsmappe (*.xlsx)|*.xlsx|Excel-Xml-Dateien (*.xml)|*.xml|Excel-Vorlage (*.xltx)|*.xltx",
-                         TORVIRIA.IO.File.DialogType.Save,
+                         TORVIRIA.IO.File.DialogType.SaveFile,
                          System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal));
 
                     if (result.IsCanceled) return false;
@@ -374,6 +375,9 @@ namespace TORVIRIA.Data
                         }
                     }
                 } while (!saveSuccess);
+
+                // A fallback name replaces FileName, so the file opened below is the one written.
+                FileName = fileName;
             }
 
             if (OpenAfterSave)
