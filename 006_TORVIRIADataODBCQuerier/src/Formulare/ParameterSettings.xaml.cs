@@ -44,9 +44,9 @@ namespace TORVIRIA.Data.ODBC.Querier.Formulare
             get
             {
                 // The getter builds a new DataParameter from the form on every read. An unknown
-                // type shows an error, but the parameter is still returned with type unbekannt.
+                // type shows an error, but the parameter is still returned with type Unknown.
                 var x = DataParameter.CaptionToDataType(DataTyp.Text);
-                if (x == DataParameter.DataTypes.unbekannt)
+                if (x == DataParameter.DataTypes.Unknown)
                 {
                     MessageBox.Show(
                         "DataType nicht gefunden." + "\r\n" + " PrameterSetting.Parameter", "Fehler",
@@ -60,7 +60,7 @@ namespace TORVIRIA.Data.ODBC.Querier.Formulare
                 DataTyp.Text = DataParameter.DataTypeToCaption(value.Type);
                 PlaceholderName.Text = value.PlaceHolder;
                 Caption.Text = value.Caption;
-                Value.Text = value.Value;
+                Value.Text = value.DefaultValue;
             }
         }
 
@@ -71,12 +71,12 @@ namespace TORVIRIA.Data.ODBC.Querier.Formulare
         private void Initialize()
         {
             SourceInitialized += ParameterSettings_SourceInitialized;
-            // Every data type except unbekannt is offered, so the user cannot pick an unknown
+            // Every data type except Unknown is offered, so the user cannot pick an unknown
             // type.
             foreach (
                 DataParameter.DataTypes dt in Enum.GetValues(typeof (DataParameter.DataTypes)))
             {
-                if (dt != DataParameter.DataTypes.unbekannt)
+                if (dt != DataParameter.DataTypes.Unknown)
                 {
                     DataTyp.Items.Add(new ComboBoxItem()
                                           {
