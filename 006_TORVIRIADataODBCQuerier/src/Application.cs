@@ -9,8 +9,8 @@ using TORVIRIA.Data.ODBC.Querier.Internal;
 using TORVIRIA.GUI.WPF.Controls.Querier.Internal.Controls;
 using TORVIRIA.GUI.WPF.Controls.Querier.Internal.Helper;
 using TORVIRIA.Library;
-using TORVIRIA.Library.Data;
-using TORVIRIA.Library.Data.Connectors;
+using static TORVIRIA.Library.Data;
+using static TORVIRIA.Library.Data.Connectors;
 
 using TORVIRIA.Data.ODBC.Querier.Formulare;
 
@@ -250,14 +250,15 @@ namespace TORVIRIA.Data.ODBC.Querier
 						if (!Directory.Exists(Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + @"\DALVALIA\Querier\"))
 						{ Directory.CreateDirectory(Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + @"\DALVALIA\Querier\"); }
 
-						current = TORVIRIA.IO.Xml.SerializeFromFile<Querier.Internal.Settings>(Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + @"\DALVALIA\Querier\settings.jbqs.xml");
+						// Without a settings file yet, one new instance is kept and saved later.
+						current = TORVIRIA.IO.Xml.SerializeFromFile<Querier.Internal.Settings>(Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + @"\DALVALIA\Querier\settings.jbqs.xml") ?? new Querier.Internal.Settings();
 					}
 					catch
 					{ }
 				}
 
-				// If loading fails, current stays null, so each access retries the load and
-				// returns a new default Settings instance.
+				// Only when the settings folder cannot be made does current stay null, so each
+				// access retries and returns a new default Settings instance.
 				return current ?? new Querier.Internal.Settings();
 			}
 		}

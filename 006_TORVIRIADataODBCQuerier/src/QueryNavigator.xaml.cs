@@ -65,9 +65,14 @@ namespace TORVIRIA.Data.ODBC.Querier
         /// or removed.
         /// </summary>
         private bool IsReadonly = false;
+        /// <summary>
+        /// The shared context menu of the items, a resource of the window's grid.
+        /// </summary>
+        private ContextMenu DataElementContextMenu;
         public QueryNavigator()
         {
             InitializeComponent();
+            DataElementContextMenu = (ContextMenu)ProjectContainer.FindResource("DataElementContextMenu");
             WindowPositioning.ApplyFor(this);
             ED = new ErrorDialog(this);
             Root = new DataElement() {Caption = "Stamm"};
@@ -431,8 +436,32 @@ namespace TORVIRIA.Data.ODBC.Querier
             Close();
         }
 
+        /// <summary>
+        /// Lists the command-line switches, as App and GetParameterValues read them.
+        /// </summary>
         private void OpenHelp_Click(object sender, RoutedEventArgs e)
         {
+            var param = new System.Text.StringBuilder();
+            param.AppendLine("Mögliche Schalter:");
+            param.AppendLine("  /BrowserOpen\t[Datei]\töffnet eine Abfragesammlung (*.xml.jbq)");
+            param.AppendLine("  /DirectOpen\t[Datei]\tführt eine gespeicherte Abfrage (*.jbqd) aus");
+            param.AppendLine("  /DirectEdit\t[Datei]\tbearbeitet eine gespeicherte Abfrage (*.jbqd)");
+            param.AppendLine("  /DirectNew\t[Ordner]\terstellt eine neue Abfrage (*.jbqd)");
+            param.AppendLine("  /noupdatecheck\t\tsucht nicht regelmäßig nach Updates");
+            param.AppendLine("  /DirectMode\t\tführt die folgende Abfrage direkt aus:");
+            param.AppendLine("    /Connector\t[Treiber]\t" + string.Join(", ", Enum.GetNames(typeof(TORVIRIA.Library.Data.Connectors.Connectoren))));
+            param.AppendLine("    /Connection\t[Verbindung]\tdie Verbindungszeichenfolge");
+            param.AppendLine("    /Caption\t[Titel]\t\tdie Bezeichnung der Abfrage");
+            param.AppendLine("    /Query\t[SQL]\t\tdie Abfrage, oder");
+            param.AppendLine("    /QueryFile\t[Datei]\t\teine Datei mit der Abfrage");
+            param.AppendLine("    /Parameters\t[Typ|Name|Beschriftung|...]\tdie Parameter");
+            param.AppendLine("    /ParameterValues\t[Name=Wert|...]\tihre Werte");
+            param.AppendLine("    /SaveToFile\t[Datei]\t\tspeichert das Ergebnis in die Datei");
+            param.AppendLine("    /ShowSaveFileDialog\t\tfragt vor dem Export erneut ab");
+            param.AppendLine("    /OpenFileOnSaved\t\töffnet die Datei nach dem Speichern");
+            param.Append("    /CloseWindowOnSaved\t\tschließt das Fenster nach dem Speichern");
+
+            MessageBox.Show(param.ToString(), "Hilfe", MessageBoxButton.OK, MessageBoxImage.Asterisk);
         }
 
         private void Hyperlink_Click(object sender, RoutedEventArgs e)

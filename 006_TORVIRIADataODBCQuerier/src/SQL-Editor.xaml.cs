@@ -1,7 +1,8 @@
 using TORVIRIA.GUI.WPF.Controls.Querier.Internal.Controls;
 using TORVIRIA.GUI.WPF.Controls.Querier.Internal.Helper;
-using TORVIRIA.Library.Data;
+using static TORVIRIA.Library.Data;
 using TORVIRIA.Modules.WindowPositioning;
+using TORVIRIA.Data.ODBC.Querier.Formulare;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -340,9 +341,24 @@ namespace TORVIRIA.Data.ODBC.Querier
             swCmd.Close();
         }
 
+        /// <summary>
+        /// Like btnCmdToFile_Click, but the command goes to the clipboard; the query is saved to
+        /// the .sql file the user picks, which the command names.
+        /// </summary>
         private void btnCmdToClipboard_Click(object sender, RoutedEventArgs e)
         {
+            Microsoft.Win32.SaveFileDialog sfd = new Microsoft.Win32.SaveFileDialog();
+            sfd.AddExtension = true;
+            sfd.DefaultExt = "*.sql";
+            sfd.Filter = "SQL-Datei (*.sql)|*.sql";
+            sfd.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
+            sfd.OverwritePrompt = true;
+            bool? result = sfd.ShowDialog();
 
+            if ((!result.HasValue) || (!result.Value)) { return; }
+
+            System.IO.File.WriteAllText(sfd.FileName, this.Editor.Text);
+            System.Windows.Clipboard.SetText(this.getCmdStr(sfd.FileName));
         }
     }
 }

@@ -6,7 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using TORVIRIA.GUI.WPF.Controls.Querier.Internal.Controls;
 using TORVIRIA.GUI.WPF.Controls.Querier.Internal.Helper;
-using TORVIRIA.Library.Data;
+using Table = TORVIRIA.Library.Data.Table;
 using TORVIRIA.Modules.WindowPositioning;
 using TORVIRIA.Threading;
 
@@ -197,7 +197,7 @@ namespace TORVIRIA.Data.ODBC.Querier.Formulare
         }
         private void btnExport_Click(object sender, RoutedEventArgs e)
         {
-            if (Settings.Current.SelectionExport)
+            if ((bool)ReSelect.IsChecked)
             {
                 Select();
                 // Set after Select starts; the completion callback runs later on the UI thread, so
