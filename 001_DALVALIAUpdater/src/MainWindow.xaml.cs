@@ -237,8 +237,14 @@ namespace DALVALIA.Updater {
             Close();
         }
 
+        /// <summary>
+        /// Checks again, with the progress view shown as at the start.
+        /// </summary>
         private void SearchAgain_Click(object sender, RoutedEventArgs e) {
-
+            ModeDialog.Visibility = System.Windows.Visibility.Hidden;
+            ModeProgress.Visibility = System.Windows.Visibility.Visible;
+            MainWindow_SourceInitialized(sender, e);
+            RunMe();
         }
     }
 }
