@@ -77,6 +77,21 @@ namespace Tests
         }
 
         [Fact]
+        public void ScheduleChecksAtOnceUntilItIsSwitchedOff()
+        {
+            Offer(new Version(2, 1));
+            var update = NewUpdate(new Version(2, 0));
+            var checkedOnce = new ManualResetEventSlim();
+            update.UpdateCheckCompleted += (s, e) => checkedOnce.Set();
+
+            update.IsScheduleEnabled = true;
+
+            Assert.True(checkedOnce.Wait(TimeSpan.FromSeconds(20)));
+            update.IsScheduleEnabled = false;
+            Assert.Single(server.Requests);
+        }
+
+        [Fact]
         public void BrokenOrMissingAnswerIsReportedAsError()
         {
             server.Page("/check", "<html>kein Update</html>");
