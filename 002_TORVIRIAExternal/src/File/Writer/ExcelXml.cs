@@ -21,19 +21,28 @@ namespace TORVIRIA.External.File.Writer
             Writer = XmlWriter.Create(FileName, new XmlWriterSettings() { Indent = true, Encoding = new UTF8Encoding(false) });
         }
 
+        /// <summary>
+        /// Elements go without prefix into the spreadsheet namespace, attributes with the ss prefix,
+        /// as Excel writes them.
+        /// </summary>
+        private void WriteStartElement(string Name)
+        {
+            Writer.WriteStartElement(string.Empty, Name, SpreadsheetNamespace);
+        }
+
         public void WriteStartDocument()
         {
             Writer.WriteStartDocument();
             Writer.WriteProcessingInstruction("mso-application", "progid=\"Excel.Sheet\"");
-            Writer.WriteStartElement("Workbook", SpreadsheetNamespace);
+            WriteStartElement("Workbook");
             Writer.WriteAttributeString("xmlns", "ss", null, SpreadsheetNamespace);
-            Writer.WriteStartElement("Styles", SpreadsheetNamespace);
+            WriteStartElement("Styles");
             foreach (CellStyle Style in Enum.GetValues(typeof(CellStyle)))
             {
-                Writer.WriteStartElement("Style", SpreadsheetNamespace);
-                Writer.WriteAttributeString("ID", SpreadsheetNamespace, Style.ToString());
-                Writer.WriteStartElement("NumberFormat", SpreadsheetNamespace);
-                Writer.WriteAttributeString("Format", SpreadsheetNamespace, Style == CellStyle.ShortDate ? "Short Date" : "General");
+                WriteStartElement("Style");
+                Writer.WriteAttributeString("ss", "ID", SpreadsheetNamespace, Style.ToString());
+                WriteStartElement("NumberFormat");
+                Writer.WriteAttributeString("ss", "Format", SpreadsheetNamespace, Style == CellStyle.ShortDate ? "Short Date" : "General");
                 Writer.WriteEndElement();
                 Writer.WriteEndElement();
             }
@@ -45,14 +54,14 @@ namespace TORVIRIA.External.File.Writer
         /// </summary>
         public void WriteStartWorksheet(string Name)
         {
-            Writer.WriteStartElement("Worksheet", SpreadsheetNamespace);
-            Writer.WriteAttributeString("Name", SpreadsheetNamespace, Name.Length > 31 ? Name.Substring(0, 31) : Name);
-            Writer.WriteStartElement("Table", SpreadsheetNamespace);
+            WriteStartElement("Worksheet");
+            Writer.WriteAttributeString("ss", "Name", SpreadsheetNamespace, Name.Length > 31 ? Name.Substring(0, 31) : Name);
+            WriteStartElement("Table");
         }
 
         public void WriteStartRow()
         {
-            Writer.WriteStartElement("Row", SpreadsheetNamespace);
+            WriteStartElement("Row");
         }
 
         public void WriteExcelStyledCell(string Value, CellStyle Style)
@@ -86,10 +95,10 @@ namespace TORVIRIA.External.File.Writer
 
         private void WriteCell(string Type, string Value, CellStyle Style)
         {
-            Writer.WriteStartElement("Cell", SpreadsheetNamespace);
-            Writer.WriteAttributeString("StyleID", SpreadsheetNamespace, Style.ToString());
-            Writer.WriteStartElement("Data", SpreadsheetNamespace);
-            Writer.WriteAttributeString("Type", SpreadsheetNamespace, Type);
+            WriteStartElement("Cell");
+            Writer.WriteAttributeString("ss", "StyleID", SpreadsheetNamespace, Style.ToString());
+            WriteStartElement("Data");
+            Writer.WriteAttributeString("ss", "Type", SpreadsheetNamespace, Type);
             Writer.WriteString(Value);
             Writer.WriteEndElement();
             Writer.WriteEndElement();
