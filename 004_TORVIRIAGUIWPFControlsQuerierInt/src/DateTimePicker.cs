@@ -1,4 +1,3 @@
-using System;
 using System.Globalization;
 using System.Windows.Controls;
 
@@ -15,7 +14,6 @@ namespace TORVIRIA.GUI.WPF.Controls.Querier.Internal.Controls
         public DateTimePicker(string _Format)
         {
             Format = _Format;
-            this.SelectedDate = DateTime.Today;
         }
 
         /// <summary>

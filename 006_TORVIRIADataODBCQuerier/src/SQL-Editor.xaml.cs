@@ -329,7 +329,8 @@ namespace TORVIRIA.Data.ODBC.Querier
             if ((!result.HasValue) || (!result.Value)) { return; }
 
             //SQL-Datei
-            System.IO.StreamWriter sw = new System.IO.StreamWriter(sfd.FileName + ".sql");
+            // UTF-8 with a byte-order mark, which /QueryFile reads back as written.
+            System.IO.StreamWriter sw = new System.IO.StreamWriter(sfd.FileName + ".sql", false, System.Text.Encoding.UTF8);
             sw.AutoFlush = true;
             sw.Write(this.Editor.Text);
             sw.Close();
@@ -357,7 +358,8 @@ namespace TORVIRIA.Data.ODBC.Querier
 
             if ((!result.HasValue) || (!result.Value)) { return; }
 
-            System.IO.File.WriteAllText(sfd.FileName, this.Editor.Text);
+            // UTF-8 with a byte-order mark, which /QueryFile reads back as written.
+            System.IO.File.WriteAllText(sfd.FileName, this.Editor.Text, System.Text.Encoding.UTF8);
             System.Windows.Clipboard.SetText(this.getCmdStr(sfd.FileName));
         }
     }

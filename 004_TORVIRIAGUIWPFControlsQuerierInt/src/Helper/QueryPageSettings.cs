@@ -1,5 +1,3 @@
-using System;
-
 namespace TORVIRIA.GUI.WPF.Controls.Querier.Internal.Helper
 {
     /// <summary>
@@ -8,14 +6,11 @@ namespace TORVIRIA.GUI.WPF.Controls.Querier.Internal.Helper
     public class QueryPageSettings
     {
         /// <summary>
-        /// Raised by each change of a setting.
+        /// Called by each change of a setting; the application's settings are written by their
+        /// finaliser.
         /// </summary>
-        public event EventHandler SettingsUpdated;
-
         protected virtual void OnSettingsUpdated()
         {
-            if (SettingsUpdated != null)
-                SettingsUpdated(this, EventArgs.Empty);
         }
 
         private bool selectionExport;

@@ -50,6 +50,16 @@ namespace TORVIRIA.GUI.WPF.Controls
             base.OnPreviewTextInput(e);
         }
 
+        /// <summary>
+        /// The space bar raises no PreviewTextInput in a TextBox, so its space is checked here.
+        /// </summary>
+        protected override void OnPreviewKeyDown(KeyEventArgs e)
+        {
+            if (e.Key == Key.Space)
+                e.Handled = !IsValid(ProposedText(" "));
+            base.OnPreviewKeyDown(e);
+        }
+
         private void OnPasting(object sender, DataObjectPastingEventArgs e)
         {
             string Pasted = e.DataObject.GetData(typeof(string)) as string;
