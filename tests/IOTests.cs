@@ -109,14 +109,18 @@ namespace Tests
         }
 
         [Fact]
-        public void RtfTableHasABoldHeaderAndOneRowPerDataRow()
+        public void RtfTableHasABoldHeaderAndOneTableRowPerDataRowWithItsText()
         {
             var table = new DataTable();
             table.Columns.Add("Name");
             table.Columns.Add("Ort");
             table.Rows.Add("Meier", DBNull.Value);
+            table.Rows.Add("C:\\temp\\new", "{x}");
 
             string rtf = Rtf.ConvertTableToRtf(table);
+            string text;
+            using (var box = new System.Windows.Forms.RichTextBox { Rtf = rtf })
+                text = box.Text;
 
             Assert.StartsWith("{\\rtf1", rtf);
             Assert.EndsWith("}", rtf);
@@ -124,7 +128,11 @@ namespace Tests
             Assert.Contains("\\intbl\\b Name\\cell", rtf);
             Assert.Contains("\\intbl\\b0 Meier\\cell", rtf);
             Assert.Contains("\\intbl\\b0 \\cell", rtf);
-            Assert.Equal(2, rtf.Split(new[] { "\\row" }, StringSplitOptions.None).Length - 1);
+            Assert.Equal(3, rtf.Split(new[] { "\\row" }, StringSplitOptions.None).Length - 1);
+            Assert.Equal(6, rtf.Split(new[] { "\\cellx" }, StringSplitOptions.None).Length - 1);
+            Assert.Contains("\\cellx1700", rtf);
+            foreach (string cell in new[] { "Name", "Ort", "Meier", "C:\\temp\\new", "{x}" })
+                Assert.Contains(cell, text);
         }
 
         [Fact]

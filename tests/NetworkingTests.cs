@@ -80,6 +80,23 @@ namespace Tests
         }
 
         [Fact]
+        public void StoppedNamedPipeServerAnswersNoClient()
+        {
+            string name = "NetworkingTests" + Guid.NewGuid().ToString("N");
+            var server = new NamedPipeServer(name);
+            int received = 0;
+            server.DataReceived += (s, e) => Interlocked.Increment(ref received);
+
+            for (int round = 0; round < 10; round++)
+            {
+                server.Start();
+                server.Stop();
+                Assert.False(new NamedPipeClient(name, ".").SendData("nach dem Stopp"));
+            }
+            Assert.Equal(0, received);
+        }
+
+        [Fact]
         public void StreamStringCarriesTextsLongerThanOneChunk()
         {
             string text = string.Concat(Enumerable.Repeat("Grüße aus der Leitung. ", 40));

@@ -13,7 +13,12 @@ namespace TORVIRIA.IO
             SingleBorder, DottedBorder, DoubleBorder, DashedBorder, None
         }
         
-        private static int ConvertCmToTwips(double cm) => (int)Math.Floor( 3657.6 );
+        private static int ConvertCmToTwips(double cm) => (int)Math.Floor( cm * 1440 / 2.54 );
+
+        /// <summary>
+        /// Each column gets the same width.
+        /// </summary>
+        private const double CellWidthCm = 3;
         
         /// <summary>
         /// Wraps the body in the RTF document group. The closing brace pairs with the opening
@@ -38,18 +43,24 @@ namespace TORVIRIA.IO
             }
         }
 
-        private static string RtfTableRow(string Content, BorderTypes Border = BorderTypes.None)
+        private static string RtfTableRow(string Content, int CellCount, BorderTypes Border = BorderTypes.None)
         {
             // \trowd resets row properties and \row ends the row, so every cell of a row must sit
-            // between them.
-            return "\r\n\\trowd\\tgraph144" + Content + "\r\n\\row" ;
+            // between them. Each cell needs its border and its right edge (\cellx) first.
+            string CellDefinitions = string.Empty;
+            for (int Cell = 1; Cell <= CellCount; Cell++)
+            {
+                CellDefinitions += RtfBorderType(Border) + "\\cellx" + ConvertCmToTwips(CellWidthCm * Cell);
+            }
+            return "\r\n\\trowd\\trgaph144" + CellDefinitions + Content + "\r\n\\row" ;
         }
 
         private static string RtfCell(string Content, string Format = "")
         {
             // The space after Format ends any control word, so cell text that starts with a letter
             // is not read as part of it.
-            return "\r\n\\intbl" + Format + " " + Content + "\\cell\\pard" ;
+            // Backslashes and braces in the text are escaped, so they are not read as control words or groups.
+            return "\r\n\\intbl" + Format + " " + Content.Replace("\\", "\\\\").Replace("{", "\\{").Replace("}", "\\}") + "\\cell\\pard" ;
         }
         
         /// <summary>
@@ -66,7 +77,7 @@ namespace TORVIRIA.IO
                 RawHeader += RtfCell(Col.Caption, "\\b");
             }
 
-            RawReturn += RtfTableRow(RawHeader, BorderTypes.SingleBorder);
+            RawReturn += RtfTableRow(RawHeader, Table.Columns.Count, BorderTypes.SingleBorder);
                 
             foreach(DataRow Row in Table.Rows)
             {
@@ -80,7 +91,7 @@ namespace TORVIRIA.IO
                     RowContent += RtfCell(Row[Col].ToString(), "\\b0");
                 }
 
-                RawReturn += RtfTableRow(RowContent, BorderTypes.SingleBorder);
+                RawReturn += RtfTableRow(RowContent, Table.Columns.Count, BorderTypes.SingleBorder);
             }
 
             return RtfHeaderFooter(RawReturn);

@@ -43,6 +43,15 @@ namespace TORVIRIA.GUI.WinForms
             ShowProcess(Text);
         }
 
+        /// <summary>
+        /// Moves the bar of a window started with a range to Value.
+        /// </summary>
+        public void SetProgress(int Value)
+        {
+            Progress.Value = Value;
+            Refresh();
+        }
+
         private void ShowProcess(string Text)
         {
             this.Text = Text;

@@ -67,17 +67,19 @@ namespace TORVIRIA.Modules.Networking
 
             if (ServerStream != null)
             {
+                // Cleared before the close completes the pending wait, so the callback sees a stopped server.
+                NamedPipeServerStream StoppedStream = ServerStream;
+                ServerStream = null;
                 try
                 {
 
-                    ServerStream.Close();
-                    ServerStream.Dispose();
+                    StoppedStream.Close();
+                    StoppedStream.Dispose();
                 }
                 catch
                 {
 
                 }
-                ServerStream = null;
 
 
             }

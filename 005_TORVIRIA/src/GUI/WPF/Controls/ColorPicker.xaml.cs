@@ -169,8 +169,11 @@ namespace TORVIRIA.GUI.WPF.Controls
                 DependencyPropertyDescriptor.FromProperty(SelectedColorStringProperty, typeof(ColorPicker));
             SelectedColorStringDependencyPropertyDescriptor.AddValueChanged(this, SelectedColorStringPropertyChanged);
 
-            //force this now
-            SelectedColorStringPropertyChanged(sender, e);
+            //force this now; without a string the selection follows SelectedColor
+            if (SelectedColorString == null)
+                SelectedColorPropertyChanged(sender, e);
+            else
+                SelectedColorStringPropertyChanged(sender, e);
 
             cbColor.DataContext = DisplayedColors;
             
