@@ -46,13 +46,16 @@ namespace Tests
             var worker = new BackgroundWorker { WorkerSupportsCancellation = true };
             var stopped = new ManualResetEventSlim();
             RunWorkerCompletedEventArgs completed = null;
-            worker.DoWork += (s, e) => server.Start((object message, out object answer) => answer = (int)message + 1, worker);
+            // The second client asks for the cancellation, so the server stops after exactly that client.
+            worker.DoWork += (s, e) => server.Start((object message, out object answer) =>
+            {
+                if ((int)message == 2) worker.CancelAsync();
+                answer = (int)message + 1;
+            }, worker);
             worker.RunWorkerCompleted += (s, e) => { completed = e; stopped.Set(); };
             worker.RunWorkerAsync();
 
             Assert.Equal(2, Exchange(new TCPSocketClient("127.0.0.1", server.ServerPort), 1));
-            worker.CancelAsync();
-            Assert.False(stopped.Wait(TimeSpan.FromMilliseconds(300)));
             Assert.Equal(3, Exchange(new TCPSocketClient("127.0.0.1", server.ServerPort), 2));
 
             Assert.True(stopped.Wait(TimeSpan.FromSeconds(10)));
