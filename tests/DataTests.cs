@@ -38,6 +38,11 @@ namespace Tests
             Assert.Equal(2, result.Rows.Count);
             Assert.Equal(1, Convert.ToInt32(result.Rows[0]["Id"]));
             Assert.Equal("two", result.Rows[1]["Name"]);
+
+            DataTable joined = Data.Table.Get("SELECT a.Id, b.Id FROM " + table + " a JOIN " + table + " b ON a.Id = b.Id", connection);
+
+            Assert.Equal(new[] { "Id", "Id1" }, new[] { joined.Columns[0].ColumnName, joined.Columns[1].ColumnName });
+            Assert.Equal(2, joined.Rows.Count);
         }
 
         [Fact]
@@ -150,8 +155,8 @@ namespace Tests
         {
             Assert.Equal(typeof(string), Data.Helper.ToType(DbType.AnsiStringFixedLength));
             Assert.Equal(typeof(DateTime), Data.Helper.ToType(DbType.Time));
-            Assert.Equal(typeof(byte), Data.Helper.ToType(DbType.SByte));
-            Assert.Equal(typeof(double), Data.Helper.ToType(DbType.Currency));
+            Assert.Equal(typeof(sbyte), Data.Helper.ToType(DbType.SByte));
+            Assert.Equal(typeof(decimal), Data.Helper.ToType(DbType.Currency));
             Assert.Equal(typeof(DBNull), Data.Helper.ToType(DbType.Xml));
         }
     }

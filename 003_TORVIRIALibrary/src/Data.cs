@@ -172,6 +172,19 @@ namespace TORVIRIA.Library
             {
                 public abstract void Fill(ref DataTable TargetTable, string Query, ConnectionData Connection);
                 public abstract void  Command(ref int AffectedRows,string Query,ConnectionData Connection);
+                /// <summary>
+                /// Adds a column of the reader's schema; a name already in the table, as in a join
+                /// selecting two Id columns, gets a number like a DataAdapter gives it (Id, Id1).
+                /// </summary>
+                protected static void AddColumn(DataTable TargetTable, string ColumnName, Type DataType)
+                {
+                    string Name = ColumnName;
+                    for (int i = 1; TargetTable.Columns.Contains(Name); i++)
+                    {
+                        Name = ColumnName + i;
+                    }
+                    TargetTable.Columns.Add(Name, DataType);
+                }
 
             }
             public class MySQL:Common
@@ -204,7 +217,7 @@ namespace TORVIRIA.Library
                             // Columns are built from the reader's schema, so their order matches
                             // the reader's field order, which the row loop below relies on when it
                             // reads by column index.
-                            TargetTable.Columns.Add(Row["ColumnName"].ToString(), Type.GetType(Row["DataType"].ToString()));
+                            AddColumn(TargetTable, Row["ColumnName"].ToString(), Type.GetType(Row["DataType"].ToString()));
                         }
 
                         while (sqlReader.Read())
@@ -229,9 +242,8 @@ namespace TORVIRIA.Library
                     }
                     catch
                     {
-                        // Any other failure after the connection opened, such as a duplicate
-                        // column name in the result, is reported with the same text as a failed
-                        // connection.
+                        // Any other failure after the connection opened is reported with the
+                        // same text as a failed connection.
                         throw new Exception("Message: Unable to establish connection. Please check your connection settings.");
                     }
                     finally
@@ -302,7 +314,7 @@ namespace TORVIRIA.Library
 
                         foreach (DataRow Row in sqlReader.GetSchemaTable().Rows)
                         {
-                            TargetTable.Columns.Add(Row["ColumnName"].ToString(), Type.GetType(Row["DataType"].ToString()));
+                            AddColumn(TargetTable, Row["ColumnName"].ToString(), Type.GetType(Row["DataType"].ToString()));
                         }
 
                         while (sqlReader.Read())
@@ -389,7 +401,7 @@ namespace TORVIRIA.Library
 
                         foreach (DataRow Row in sqlReader.GetSchemaTable().Rows)
                         {
-                            TargetTable.Columns.Add(Row["ColumnName"].ToString(), Type.GetType(Row["DataType"].ToString()));
+                            AddColumn(TargetTable, Row["ColumnName"].ToString(), Type.GetType(Row["DataType"].ToString()));
                         }
 
                         while (sqlReader.Read())
@@ -476,7 +488,7 @@ namespace TORVIRIA.Library
 
                         foreach (DataRow Row in sqlReader.GetSchemaTable().Rows)
                         {
-                            TargetTable.Columns.Add(Row["ColumnName"].ToString(), Type.GetType(Row["DataType"].ToString()));
+                            AddColumn(TargetTable, Row["ColumnName"].ToString(), Type.GetType(Row["DataType"].ToString()));
                         }
 
                         while (sqlReader.Read())
@@ -629,7 +641,11 @@ namespace TORVIRIA.Library
                         Result = typeof(DateTime);
                         break;
                     case DbType.DateTime:
+                    case DbType.DateTime2:
                         Result = typeof(DateTime);
+                        break;
+                    case DbType.DateTimeOffset:
+                        Result = typeof(DateTimeOffset);
                         break;
                     case DbType.Time:
                         Result = typeof(DateTime);
@@ -644,8 +660,9 @@ namespace TORVIRIA.Library
                         Result = typeof(Int16);
                         break;
                     case DbType.SByte:
-                        // SByte maps to the unsigned Byte type, so negative values will not fit in
-                        // a column of this type.
+                        Result = typeof(SByte);
+                        break;
+                    case DbType.Byte:
                         Result = typeof(Byte);
                         break;
                     case DbType.Object:
@@ -661,8 +678,7 @@ namespace TORVIRIA.Library
                         Result = typeof(Decimal);
                         break;
                     case DbType.Currency:
-                        // Currency maps to double, not Decimal, so values lose decimal exactness.
-                        Result = typeof(double);
+                        Result = typeof(Decimal);
                         break;
                     case DbType.Binary:
                         Result = typeof(Byte[]);
@@ -712,9 +728,8 @@ namespace TORVIRIA.Library
                     foreach (DataRow rrow in RightTable.Rows)
                     {
                         // Keys are compared as strings, so 1 and 1.0, or an int 5 and a string
-                        // "5", are matched by text, and two DBNull values both become empty
-                        // strings and match each other.
-                        if (lrow[LeftPrimaryColumn].ToString() == rrow[RightPrimaryColumn].ToString())
+                        // "5", are matched by text; a DBNull key matches no row.
+                        if (!(lrow[LeftPrimaryColumn] is DBNull) && !(rrow[RightPrimaryColumn] is DBNull) && lrow[LeftPrimaryColumn].ToString() == rrow[RightPrimaryColumn].ToString())
                         {
                             DataRow Row = TargetTable.NewRow();
                             foreach (DataColumn column in LeftTable.Columns)
