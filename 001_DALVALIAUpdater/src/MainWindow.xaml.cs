@@ -207,6 +207,12 @@ namespace DALVALIA.Updater {
         }
 
         void update_UpdateDownloadCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e) {
+            if(e.Error != null || e.Cancelled) {
+                MessageBox.Show(e.Error != null ? e.Error.Message : "Der Download wurde abgebrochen.");
+                Close();
+                return;
+            }
+
             tbPogressHeading.Text = "Update wird installiert...";
             tbProgressContent.Text = "Bitte warten Sie während die Installation ausgeführt wird.";
             progressBar.IsIndeterminate = true;
