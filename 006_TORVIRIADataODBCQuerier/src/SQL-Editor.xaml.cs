@@ -39,10 +39,9 @@ namespace TORVIRIA.Data.ODBC.Querier
         public SQLEditor(String FileName)
         {
             DataElement DE = DateElementToXMLConverter.XmlFiletoDateElement(FileName);
-            // On a missing file or an element without children the window is built with
-            // InitializeComponent only, so Editor stays null and the driver list is empty;
-            // setFormContent or getDataElement would then fail.
-            if ((DE == null) || (DE.Children.Count <= 0)) { System.Windows.MessageBox.Show("Not found"); this.InitializeComponent(); return; }
+            // On a missing file or an element without children the window opens as a new, empty
+            // editor.
+            if ((DE == null) || (DE.Children.Count <= 0)) { System.Windows.MessageBox.Show("Not found"); this.SelfInitialize(); return; }
             this.SelfInitialize();
             this.setFormContent(DE.Children[0]);
         }
@@ -330,16 +329,18 @@ namespace TORVIRIA.Data.ODBC.Querier
 
             //SQL-Datei
             // UTF-8 with a byte-order mark, which /QueryFile reads back as written.
-            System.IO.StreamWriter sw = new System.IO.StreamWriter(sfd.FileName + ".sql", false, System.Text.Encoding.UTF8);
-            sw.AutoFlush = true;
-            sw.Write(this.Editor.Text);
-            sw.Close();
+            using (System.IO.StreamWriter sw = new System.IO.StreamWriter(sfd.FileName + ".sql", false, System.Text.Encoding.UTF8))
+            {
+                sw.AutoFlush = true;
+                sw.Write(this.Editor.Text);
+            }
 
             //Command
-            System.IO.StreamWriter swCmd = new System.IO.StreamWriter(sfd.FileName);
-            swCmd.AutoFlush = true;
-            swCmd.Write(this.getCmdStr(sfd.FileName + ".sql"));
-            swCmd.Close();
+            using (System.IO.StreamWriter swCmd = new System.IO.StreamWriter(sfd.FileName))
+            {
+                swCmd.AutoFlush = true;
+                swCmd.Write(this.getCmdStr(sfd.FileName + ".sql"));
+            }
         }
 
         /// <summary>

@@ -6,8 +6,7 @@ namespace TORVIRIA.GUI.WPF.Controls.Querier.Internal.Helper
     public class QueryPageSettings
     {
         /// <summary>
-        /// Called by each change of a setting; the application's settings are written by their
-        /// finaliser.
+        /// Called by each change of a setting; the application's settings write themselves here.
         /// </summary>
         protected virtual void OnSettingsUpdated()
         {

@@ -53,8 +53,9 @@ namespace TORVIRIA.Data.ODBC.Querier.Formulare
             {
                 System.Windows.MessageBox.Show("Not found");
                 // Still builds the controls so the window can open empty when the file yields no
-                // query.
+                // query; with no query there is nothing to run or export.
                 InitializeComponent();
+                StartQuery.IsEnabled = btnExport.IsEnabled = false;
             }
         }
 

@@ -34,18 +34,33 @@ namespace TORVIRIA.Data.ODBC.Querier.Internal
         {
         }
         /// <summary>
-        /// The settings are written when the finalizer runs, which the garbage collector schedules,
-        /// not at a set point.
+        /// Each change is written at once, and the finalizer writes once more.
         /// </summary>
+        protected override void OnSettingsUpdated()
+        {
+            Save();
+        }
         ~Settings()
         {
-            if (!Directory.Exists(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + "\\DALVALIA\\Querier\\"))
+            Save();
+        }
+        /// <summary>
+        /// A settings file that cannot be written keeps its last saved values.
+        /// </summary>
+        private void Save()
+        {
+            try
             {
-                // The folder is created first because serializing into a missing directory would
-                // fail.
-                Directory.CreateDirectory(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + "\\DALVALIA\\Querier\\");
+                if (!Directory.Exists(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + "\\DALVALIA\\Querier\\"))
+                {
+                    // The folder is created first because serializing into a missing directory would
+                    // fail.
+                    Directory.CreateDirectory(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + "\\DALVALIA\\Querier\\");
+                }
+                TORVIRIA.IO.Xml.SerializeObject(this, System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + "\\DALVALIA\\Querier\\settings.jbqs.xml");
             }
-            TORVIRIA.IO.Xml.SerializeObject(this, System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + "\\DALVALIA\\Querier\\settings.jbqs.xml");
+            catch (Exception)
+            { }
         }
     }
 }
