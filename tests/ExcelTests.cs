@@ -64,6 +64,12 @@ namespace Tests
             Assert.Equal(new[] { "Name", "Anzahl", "Datum" }, old.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
             Assert.Equal(new object[] { "Meier", "42", new DateTime(2026, 12, 14).ToShortDateString() }, old.Rows[0].ItemArray);
             Assert.Equal(2, old.Rows.Count);
+
+            string unnamed = Path.Combine(folder, "Ohne.xls");
+            DataTable table = Sample();
+            table.TableName = "";
+            Excel.DataTabletoXLSStream(table, unnamed);
+            Assert.Equal(2, Reader.ExcelToDataTable(unnamed, "Blatt1").Rows.Count);
         }
 
         [Fact]

@@ -46,8 +46,9 @@ namespace TORVIRIA.External.Aero {
 
 		private void GlassEnabler_CompositionChanged(object sender, DwmEventArgs e) {
 			if (Dwm.Composition.Enabled) {
-				// A window whose glass is off is restored rather than given the margins.
-				if (!Dwm.Glass[this.TheFenster].Enabled) {
+				// A window whose glass is already on is restored; otherwise glass is turned on with the
+				// margins.
+				if (Dwm.Glass[this.TheFenster].Enabled) {
 					Dwm.Glass[this.TheFenster].Restore();
 				}
 				else {

@@ -159,9 +159,8 @@ namespace TORVIRIA.External.Aero.GlassLib {
 		}
 
 		public override int GetHashCode() {
-			// Uses reference identity, so two equal instances can have different hash codes; do
-			// not use this type as a key in hashed collections.
-			return base.GetHashCode();
+			// Built from the same values as Equals.
+			return m_crColor.GetHashCode() ^ m_fOpaqueBlend.GetHashCode();
 		}
 
 		/// <summary>

@@ -96,14 +96,15 @@ namespace TORVIRIA.External.Aero.GlassLib {
                 // Uses the overloaded == operator, which compares all four margins through Equals.
                 return this == DwmMargins.EntireWindow;
             }
-            // The value being assigned is ignored. Assigning either true or false sets every
-            // margin to -1, and nothing restores the earlier margins.
+            // True sets every margin to -1; false turns entire-window margins into None and
+            // leaves other margins as they are.
             set {
-
-                LeftWidth = DwmMargins.EntireWindow.LeftWidth;
-                TopHeight = DwmMargins.EntireWindow.TopHeight;
-                RightWidth = DwmMargins.EntireWindow.RightWidth;
-                BottomHeight = DwmMargins.EntireWindow.BottomHeight;
+                if (value == IsEntireWindow) return;
+                DwmMargins margins = value ? DwmMargins.EntireWindow : DwmMargins.None;
+                LeftWidth = margins.LeftWidth;
+                TopHeight = margins.TopHeight;
+                RightWidth = margins.RightWidth;
+                BottomHeight = margins.BottomHeight;
             }
         }
 

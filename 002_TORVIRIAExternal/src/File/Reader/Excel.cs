@@ -47,7 +47,7 @@ namespace TORVIRIA.External.File.Reader {
 
 			// Row 0 supplies the column names; duplicate header texts make Columns.Add throw.
 			IRow headerRow = _Sheet.GetRow(0);
-			for (int j = 0; j < headerRow.LastCellNum; j++) {
+			for (int j = 0; headerRow != null && j < headerRow.LastCellNum; j++) {
 				ICell cell = headerRow.GetCell(j);
 				// Columns stop at the first empty header cell, so any cells to its right are never
 				// read, even in data rows.
@@ -68,8 +68,8 @@ namespace TORVIRIA.External.File.Reader {
 				dataTable.Rows.Add(dRow);
 			}
 
-			// A sheet whose first header cell is empty, or whose second row is missing, yields no
-			// columns or no rows and is refused here rather than returned empty.
+			// A sheet whose first row or first header cell is empty, or whose second row is missing,
+			// yields no columns or no rows and is refused here rather than returned empty.
 			if (dataTable.Columns.Count < 1 || dataTable.Rows.Count < 1) throw new Exception("Formatierung ungültig, es wurde keine Tabellenstruktur erkannt.");
 
 			return dataTable;
@@ -80,8 +80,8 @@ namespace TORVIRIA.External.File.Reader {
 		private static DataTable XlsxToDataTable(string _FileName, int _SheetIndex = 1) {
 			if (!IsExcelFileOK(_FileName)) return null;
 
-			// The package is never disposed here, so the file handle lives until it is collected.
-			return GetDataTable(new ExcelPackage(new FileInfo(_FileName)).Workbook.Worksheets[_SheetIndex]);
+			using (ExcelPackage excelPackage = new ExcelPackage(new FileInfo(_FileName)))
+				return GetDataTable(excelPackage.Workbook.Worksheets[_SheetIndex]);
 		}
 
 		public static List<string> GetXlsxSheetnames(string _FileName) {
@@ -101,25 +101,24 @@ namespace TORVIRIA.External.File.Reader {
 		private static DataTable XlsxToDataTable(string _FileName, string _SheetName) {
 			if (!IsExcelFileOK(_FileName)) return null;
 
-			ExcelPackage excelPackage = new ExcelPackage(new FileInfo(_FileName));
+			using (ExcelPackage excelPackage = new ExcelPackage(new FileInfo(_FileName))) {
+				// Worksheets looked up by name return null when absent, which is turned into a
+				// readable error.
+				if (excelPackage.Workbook.Worksheets[_SheetName] == null) throw new Exception($"Blattname \"{_SheetName}\" wurde nicht gefunden.");
 
-			// Worksheets looked up by name return null when absent, which is turned into a
-			// readable error.
-			if (excelPackage.Workbook.Worksheets[_SheetName] == null) throw new Exception($"Blattname \"{_SheetName}\" wurde nicht gefunden.");
-
-			return GetDataTable(excelPackage.Workbook.Worksheets[_SheetName]);
+				return GetDataTable(excelPackage.Workbook.Worksheets[_SheetName]);
+			}
 		}
 
 		private static DataTable GetDataTable(ExcelWorksheet _Sheet) {
 			DataTable dataTable = new DataTable();
 
 			// Unlike the old-format path, column names are generated (Col1, Col2, ...) and row 1
-			// is kept as data. Dimension is null on an empty sheet, so this line would throw
-			// before the structure check.
-			for (int j = 1; j <= _Sheet.Dimension.End.Column; j++)
+			// is kept as data. An empty sheet has no Dimension and is refused by the structure check.
+			for (int j = 1; _Sheet.Dimension != null && j <= _Sheet.Dimension.End.Column; j++)
 				dataTable.Columns.Add(new DataColumn(string.Format("Col{0}", j), typeof(string)));
 
-			for (int i = 1; i <= _Sheet.Dimension.End.Row; i++) {
+			for (int i = 1; _Sheet.Dimension != null && i <= _Sheet.Dimension.End.Row; i++) {
 				DataRow dRow = dataTable.NewRow();
 
 				for (int j = 1; j <= _Sheet.Dimension.End.Column; j++)
@@ -148,13 +147,12 @@ namespace TORVIRIA.External.File.Reader {
 		}
 
 		/// <summary>
-		/// Opening for write is a probe only: any failure, including missing write permission or a
-		/// read-only file, counts as in use. OpenWrite also creates the file if it is missing,
-		/// which is why existence is checked first.
+		/// Opening for reading while denying writers is a probe only: it fails when another
+		/// program writes to the file, not on a read-only file.
 		/// </summary>
 		private static bool IsFileInUse(string _FileName) {
 			try {
-				System.IO.File.OpenWrite(_FileName).Close();
+				new FileStream(_FileName, FileMode.Open, FileAccess.Read, FileShare.Read).Close();
 				return false;
 			}
 			catch { return true; }

@@ -55,7 +55,7 @@ namespace TORVIRIA.External.File.Writer
                     {
                         // Runs before the package is created so EPPlus starts from an empty file
                         // and not a workbook already on disk.
-                        if (!Directory.Exists(Path.GetDirectoryName(FileName))) Directory.CreateDirectory(Path.GetDirectoryName(FileName));
+                        if (!Directory.Exists(Path.GetDirectoryName(Path.GetFullPath(FileName)))) Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(FileName)));
                         if (System.IO.File.Exists(FileName)) System.IO.File.Delete(FileName);
 
                         fileisNotWritable = false;
@@ -256,7 +256,7 @@ namespace TORVIRIA.External.File.Writer
             {
                 try
                 {
-                    if (!Directory.Exists(Path.GetDirectoryName(FileName))) Directory.CreateDirectory(Path.GetDirectoryName(FileName));
+                    if (!Directory.Exists(Path.GetDirectoryName(Path.GetFullPath(FileName)))) Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(FileName)));
                     if (System.IO.File.Exists(FileName)) System.IO.File.Delete(FileName);
 
                     fileisNotWritable = false;
@@ -382,8 +382,9 @@ namespace TORVIRIA.External.File.Writer
         {
 
             // Unlike the XLSX writers, an empty sheet name falls back to the table name; if that
-            // is empty too, CreateSheet gets an empty name.
+            // is empty too, to "Blatt1" as there.
             if (BlattName == "") BlattName = Tabelle.TableName;
+            if (BlattName == "") BlattName = "Blatt1";
             BlattName = BlattName.Replace('\\', '-').Replace('/', '-').Replace('?', '-').Replace('*', '-').Replace('[', '-').Replace(']', '-');
             BlattName = BlattName.Trim().Replace(' ', '-');
 

@@ -81,10 +81,13 @@ namespace TORVIRIA.Data
             TORVIRIA.External.File.Writer.Excel.DataTabletoXLSStream(Table, FileName, BlattName);
         }
 
-        private static void ExcelXmlExport(DataTable data, string fileName, string BlattName)
+        /// <summary>
+        /// False when the write failed and the user chose Cancel.
+        /// </summary>
+        private static bool ExcelXmlExport(DataTable data, string fileName, string BlattName)
         {
-            // Starting at Retry makes the loop body run once; success sets Cancel to leave, and a
-            // failure keeps looping only while the user picks Retry.
+            // Starting at Retry makes the loop body run once; success returns true, and a failure
+            // keeps looping only while the user picks Retry.
             DialogResult result = DialogResult.Retry;
             while (result == DialogResult.Retry)
             {
@@ -123,10 +126,7 @@ namespace TORVIRIA.Data
                         writer.WriteEndWorksheet();
                         writer.WriteEndDocument();
                         writer.Close();
-                        // Cancel here only stops the retry loop after a successful write; errors
-                        // are shown in the dialog and never rethrown, so the caller cannot tell
-                        // success from a cancelled failure.
-                        result = DialogResult.Cancel;
+                        return true;
                     }
                 }
                 catch (Exception ex)
@@ -136,6 +136,7 @@ namespace TORVIRIA.Data
                     result = MessageBox.Show(ex.Message, "Excel Export", MessageBoxButtons.RetryCancel, MessageBoxIcon.Information);
                 }
             }
+            return false;
         } 
 
         /// <summary>
@@ -183,9 +184,9 @@ namespace TORVIRIA.Data
                         }
                         else if (file.Extension.ToLower() == ".xml")
                         {
-                            // ExcelXmlExport handles its own errors with a retry box, so this
-                            // branch always counts as success.
-                            ExcelXmlExport(Table, result.FileName, Table.TableName);
+                            // ExcelXmlExport handles its own errors with a retry box; Cancel there
+                            // ends the export with false.
+                            if (!ExcelXmlExport(Table, result.FileName, Table.TableName)) return false;
                             SaveSuccess = true;
                         }
                         else
@@ -238,17 +239,19 @@ namespace TORVIRIA.Data
                         TORVIRIA.External.File.Writer.Excel.DataTableToXLSXWithType(Table, fileName, Table.TableName, true);
                         saveSuccess = true;
                     }
-                    catch
+                    catch (Exception ex)
                     {
                         // Fallback names are always built from the original FileName, not from the
                         // last attempt, so suffixes never pile up.
                         FileInfo file = new FileInfo(FileName);
+                        // Only a name that is taken, such as a file open in another program, gets a
+                        // numbered name; any other failure, such as a missing folder or no write
+                        // permission, ends the export with its message.
+                        bool nameIsTaken = System.IO.File.Exists(fileName) || Directory.Exists(fileName);
                         fileName = Path.Combine(file.DirectoryName, Path.GetFileNameWithoutExtension(file.Name) + " (" + Convert.ToString(i += 1) + ")" + file.Extension);
-                        // This bound only stops an endless loop; in practice the loop runs until a
-                        // write succeeds.
-                        if (i == System.Int64.MaxValue - 1)
+                        if (!nameIsTaken || i == System.Int64.MaxValue - 1)
                         {
-                            MessageBox.Show("Es konnte keine temporäre Datei erzeugt werden. Bitte bereinigen Sie den Speicherort:\r\n\r\n" + file.DirectoryName, "Speichern gescheitert.", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                            MessageBox.Show("Es konnte keine temporäre Datei erzeugt werden. Bitte bereinigen Sie den Speicherort:\r\n\r\n" + file.DirectoryName + "\r\n\r\n" + ex.Message, "Speichern gescheitert.", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                             return false;
                         }
                     }
@@ -271,7 +274,7 @@ namespace TORVIRIA.Data
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show("Beim Öffnen ist folgender Fehler aufgetreten:\r\b\r\n" + ex.Message, "Fehler beim Öffnen", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show("Beim Öffnen ist folgender Fehler aufgetreten:\r\n\r\n" + ex.Message, "Fehler beim Öffnen", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
             return true;
@@ -316,7 +319,7 @@ namespace TORVIRIA.Data
                         }
                         else if (file.Extension.ToLower() == ".xml")
                         {
-                            ExcelXmlExport(Table, result.FileName, Table.TableName);
+                            if (!ExcelXmlExport(Table, result.FileName, Table.TableName)) return false;
                             SaveSuccess = true;
                         }
                         else
@@ -364,13 +367,14 @@ namespace TORVIRIA.Data
                         Excel2010Export(Table, fileName, Table.TableName);
                         saveSuccess = true;
                     }
-                    catch
+                    catch (Exception ex)
                     {
                         FileInfo file = new FileInfo(FileName);
+                        bool nameIsTaken = System.IO.File.Exists(fileName) || Directory.Exists(fileName);
                         fileName = Path.Combine(file.DirectoryName, Path.GetFileNameWithoutExtension(file.Name) + " (" + Convert.ToString(i += 1) + ")" + file.Extension);
-                        if (i == System.Int64.MaxValue - 1)
+                        if (!nameIsTaken || i == System.Int64.MaxValue - 1)
                         {
-                            MessageBox.Show("Es konnte keine temporäre Datei erzeugt werden. Bitte bereinigen Sie den Speicherort:\r\n\r\n" + file.DirectoryName, "Speichern gescheitert.", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                            MessageBox.Show("Es konnte keine temporäre Datei erzeugt werden. Bitte bereinigen Sie den Speicherort:\r\n\r\n" + file.DirectoryName + "\r\n\r\n" + ex.Message, "Speichern gescheitert.", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                             return false;
                         }
                     }
@@ -391,7 +395,7 @@ namespace TORVIRIA.Data
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show("Beim Öffnen ist folgender Fehler aufgetreten:\r\b\r\n" + ex.Message, "Fehler beim Öffnen", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show("Beim Öffnen ist folgender Fehler aufgetreten:\r\n\r\n" + ex.Message, "Fehler beim Öffnen", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
             return true;

@@ -116,13 +116,9 @@ namespace TORVIRIA.External.Aero.GlassLib.Internal {
         /// <param name="fStart">
         ///   True to enable flip 3D mode; False to disable flip 3D mode.
         /// </param>
-        /// <returns>
-        ///   Always returns S_OK and shouldn't be confused for its use with ExpandoControl 
-        ///   in TaskDialog which is currently defunct.
-        /// </returns>
         // Corresponds to void __stdcall DwmpStartOrStopFlip3D(BOOL fStart);
         [DllImport(NativeMethods.DwmApi, EntryPoint = "#105")]
-        public static extern int DwmpStartOrStopFlip3D(
+        public static extern void DwmpStartOrStopFlip3D(
             [MarshalAs(UnmanagedType.Bool)] bool fStart);
 
         /// <summary>
@@ -323,7 +319,7 @@ namespace TORVIRIA.External.Aero.GlassLib.Internal {
             IntPtr hwnd,
             int cRefreshes,
             [MarshalAs(UnmanagedType.Bool)]
-            out bool fRelative);
+            bool fRelative);
 
         /// <summary>
         /// The private constructor prevents instances. Everything is reached through static
