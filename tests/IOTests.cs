@@ -141,15 +141,18 @@ namespace Tests
             string config = Write("Tool.exe.config",
                 "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><applicationSettings><Tool.Properties.Settings>" +
                 "<setting name=\"Server\" serializeAs=\"String\"><value>alt</value></setting>" +
+                "<setting name=\"Leer\" serializeAs=\"String\"><value /></setting>" +
                 "</Tool.Properties.Settings></applicationSettings></configuration>");
             var domain = AppDomain.CreateDomain("Tool.exe", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
             try
             {
                 domain.DoCallBack(() => new SettingsWriter()["Server"] = "neu");
+                domain.DoCallBack(() => new SettingsWriter()["Leer"] = "voll");
             }
             finally { AppDomain.Unload(domain); }
 
             Assert.Contains("<value>neu</value>", File.ReadAllText(config));
+            Assert.Contains("<value>voll</value>", File.ReadAllText(config));
         }
 
         [Fact]

@@ -78,6 +78,14 @@ namespace Tests
                 Assert.True(client.SendData("flüstern"));
                 Assert.Equal("FLÜSTERN", answer);
                 Assert.False(new NamedPipeClient(name + "x", ".").SendData("niemand"));
+
+                // A client that leaves during the exchange does not stop the server; it is back
+                // once it has closed that client's pipe.
+                using (var leaving = new System.IO.Pipes.NamedPipeClientStream(".", name, System.IO.Pipes.PipeDirection.InOut))
+                    leaving.Connect(1200);
+                for (int attempt = 0; attempt < 50 && !client.SendData("danach"); attempt++)
+                    Thread.Sleep(100);
+                Assert.Equal("DANACH", answer);
             }
             finally { server.Stop(); }
         }
@@ -113,6 +121,18 @@ namespace Tests
 
             Assert.Equal(text, reader.ReadString());
             Assert.Equal("", reader.ReadString());
+        }
+
+        private class Chunks : CommonNetworking
+        {
+            public object RoundTrip(object data) { return ToObject(ToByteList(data)); }
+        }
+
+        [Fact]
+        public void ObjectsSplitIntoChunksReadBack()
+        {
+            string text = new string('x', 3000);
+            Assert.Equal(text, new Chunks().RoundTrip(text));
         }
 
         [Fact]

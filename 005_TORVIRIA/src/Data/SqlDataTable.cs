@@ -72,15 +72,8 @@ namespace TORVIRIA.Data
         Columns[IdentityColumnName].AutoIncrement = false;
         Columns[IdentityColumnName].AllowDBNull = true;
       }
-      try
-      {
-        // A failed load is swallowed, leaving the table empty or partly filled with no error
-        // shown.
-        sqlDataAdapter.Fill(this);
-      }
-      catch (Exception)
-      {
-      }
+      // A failed load reaches the caller instead of leaving the table empty or partly filled.
+      sqlDataAdapter.Fill(this);
       // Subscribed only after Fill, so loaded rows are not counted as unsaved changes.
       this.RowChanged += ProductPackages_RowChanged;
       this.RowDeleted += ProductPackages_RowChanged;

@@ -113,11 +113,12 @@ namespace TORVIRIA.IO
                 Directory.CreateDirectory(Path.GetDirectoryName(DummyFileName));
 
             if (!System.IO.File.Exists(DummyFileName))
-                System.IO.File.Create(DummyFileName);
+                System.IO.File.Create(DummyFileName).Close();
 
             ImageSource _img = null;
 
-            using (InteropIcon _InteropIcon = InteropIcon.FromHandle(InteropIcon.ExtractAssociatedIcon(DummyFileName).ToBitmap().GetHicon()))
+            // The associated icon owns its handle, which Dispose releases.
+            using (InteropIcon _InteropIcon = InteropIcon.ExtractAssociatedIcon(DummyFileName))
             {
                 // Only the 32x32 region of the icon is copied into the WPF bitmap.
                 _img = Imaging.CreateBitmapSourceFromHIcon(_InteropIcon.Handle, new System.Windows.Int32Rect(0, 0, 32, 32), BitmapSizeOptions.FromEmptyOptions());

@@ -31,10 +31,13 @@ namespace TORVIRIA.IO
         {
             get
             {
-                LocalPrintServer printServer = new LocalPrintServer();
-                var _defaultInLocalServer = printServer.DefaultPrintQueue;
+                using (LocalPrintServer printServer = new LocalPrintServer())
+                {
+                    var _defaultInLocalServer = printServer.DefaultPrintQueue;
 
-                return FindEqual(_defaultInLocalServer);
+                    // A system without a default printer has none to find.
+                    return _defaultInLocalServer == null ? null : FindEqual(_defaultInLocalServer);
+                }
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Printing;
 
 namespace TORVIRIA.IO
@@ -39,16 +40,16 @@ namespace TORVIRIA.IO
         }
 
         /// <summary>
-        /// Page height and width come from the named media size, converted by Converter. The media
-        /// defaults to ISO A4.
+        /// Page height and width in dots come from the DIN paper of the named media size (ISO A0
+        /// to A6), as in the print dialog's paper list. The media defaults to ISO A4.
         /// </summary>
         static public System.Windows.Documents.FixedPage GetFixedPage(PageMediaSizeName Media = PageMediaSizeName.ISOA4)
         {
-            var Size = new PageMediaSize(Media);
+            var Size = (Modules.Printing.Internal.Page.DINPage)Modules.Printing.Internal.Page.GetDINPapers().Select().First(Row => Media.Equals(Row["PageMediaSizeName"]))["Object"];
             return new System.Windows.Documents.FixedPage
             {
-                Height = Converter.From_μm(Size.Height.Value).To_dots(),
-                Width = Converter.From_μm(Size.Width.Value).To_dots()
+                Height = Size.Height.dots,
+                Width = Size.Width.dots
 
             };
         }

@@ -51,11 +51,13 @@ namespace TORVIRIA.IO
         }
 
         /// <summary>
-        /// The key is closed only at finalization, so it stays open as long as the instance lives.
+        /// The key is closed only at finalization, so it stays open as long as the instance lives;
+        /// a constructor that failed left no key to close.
         /// </summary>
         ~RegistryStorage()
         {
-            regKey.Close();
+            if (regKey != null)
+                regKey.Close();
         }
 
         #endregion "ctors"

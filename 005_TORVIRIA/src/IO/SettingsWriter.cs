@@ -35,9 +35,9 @@ namespace TORVIRIA.IO
                 XmlNode oAppSettingsNode = doc.GetElementsByTagName("applicationSettings")[0];
 
 
-                // The settings section comes from the first dot-separated part of the AppDomain
-                // friendly name. For example, "Tool.exe" gives "Tool.Properties.Settings".
-                string AssemblyName = AppDomain.CurrentDomain.FriendlyName.Split('.')[0];
+                // The settings section comes from the AppDomain friendly name without its
+                // extension. For example, "My.Tool.exe" gives "My.Tool.Properties.Settings".
+                string AssemblyName = System.IO.Path.GetFileNameWithoutExtension(AppDomain.CurrentDomain.FriendlyName);
                 appSettingsNode = oAppSettingsNode.SelectSingleNode(String.Format(AssemblyName + ".Properties.Settings/setting[@name='{0}']", key));
 
                 // An unknown key leaves the document unchanged, but the file is still saved.
@@ -47,8 +47,9 @@ namespace TORVIRIA.IO
 
                     // tagname found - store value 
                     valueNode = appSettingsNode.SelectSingleNode("value");
+                    // InnerText also fills an empty <value />, which has no text node.
                     if (valueNode != null)
-                        valueNode.FirstChild.Value = newValue;
+                        valueNode.InnerText = newValue;
 
                 }
 

@@ -74,7 +74,11 @@ namespace TORVIRIA.GUI.WPF
 			this.BW.WorkerReportsProgress = true;
 			this.BW.WorkerSupportsCancellation = true;
 			this.BW.ProgressChanged += new ProgressChangedEventHandler(this.BW_ProgressChanged);
-			this.BW.RunWorkerAsync();
+			// The worker runs while the button is loaded; one still stopping when the button is
+			// loaded again starts anew once it has ended.
+			this.BW.RunWorkerCompleted += delegate { if (this.IsLoaded) this.BW.RunWorkerAsync(); };
+			this.Loaded += delegate { if (!this.BW.IsBusy) this.BW.RunWorkerAsync(); };
+			this.Unloaded += delegate { this.BW.CancelAsync(); };
 
 		}
 		/// <summary>
@@ -86,8 +90,7 @@ namespace TORVIRIA.GUI.WPF
 		}
 		~AeroButtonSmall()
 		{
-			// The worker loop only ends once cancellation is requested; this is the single place
-			// that asks for it.
+			// The worker loop only ends once cancellation is requested, as Unloaded does too.
 			this.BW.CancelAsync();
 		}
 		private void DoClick(object sender, RoutedEventArgs e)

@@ -22,15 +22,17 @@ namespace TORVIRIA.GUI.WPF
         }
 
         /// <summary>
-        /// All pages go to the default queue through one writer, each with its own Write call.
+        /// All pages go to the default queue as one document, since a writer takes one Write call.
         /// </summary>
         static public void PrintMultiple(List<PageContent> docsToPrint)
         {
             XpsDocumentWriter pq = PrintQueue.CreateXpsDocumentWriter(GetPrintQueue());
+            FixedDocument fd = new FixedDocument();
             foreach(PageContent pc in docsToPrint)
             {
-                pq.Write(pc);
+                fd.Pages.Add(pc);
             }
+            pq.Write(fd);
         }
         /// <summary>
         /// Lays out the element once, then shows one strip of it per page through a VisualBrush
@@ -50,7 +52,7 @@ namespace TORVIRIA.GUI.WPF
             element.Arrange(new Rect(new Point(0,0), element.DesiredSize));
 
             Size pageSize = new Size(width, height);
-            for (double y = 0; y < pageSize.Height; y--)
+            for (double y = 0; y < pageSize.Height; )
             {
                 VisualBrush vb = new VisualBrush(element) {
                     Opacity = 1d,

@@ -45,8 +45,7 @@ namespace TORVIRIA.Modules.Networking
         #endregion
         #region " How to Serialize and DeSerialize various Types "
         /// <summary>
-        /// Splits the XML into 1024-byte chunks; the last chunk keeps its full length, padded with
-        /// zero bytes after the data.
+        /// Splits the XML into 1024-byte chunks; the last chunk holds only the rest of the data.
         /// </summary>
         protected List<byte[]> ToByteList(object ObjectData)
         {
@@ -60,10 +59,12 @@ namespace TORVIRIA.Modules.Networking
             while (true)
             {
                 byte[] buffer = new byte[1024];
-                if (StreamOfData.Read(buffer, 0, buffer.Length) == 0)
+                int count = StreamOfData.Read(buffer, 0, buffer.Length);
+                if (count == 0)
                 {
                     break;
                 }
+                Array.Resize(ref buffer, count);
                 BytedataList.Add(buffer);
             }
 
@@ -191,7 +192,14 @@ namespace TORVIRIA.Modules.Networking
                 int len = ioStream.ReadByte() * 256;
                 len += ioStream.ReadByte();
                 var inBuffer = new byte[len];
-                ioStream.Read(inBuffer, 0, len);
+                // A pipe or socket may deliver the bytes in several reads.
+                for (int read = 0; read < len; )
+                {
+                    int count = ioStream.Read(inBuffer, read, len - read);
+                    if (count == 0)
+                        throw new EndOfStreamException();
+                    read += count;
+                }
 
                 return streamEncoding.GetString(inBuffer);
             }

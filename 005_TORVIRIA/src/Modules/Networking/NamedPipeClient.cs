@@ -52,39 +52,42 @@ namespace TORVIRIA.Modules.Networking
 
         public void SendAndReceive()
         {
-            NamedPipeClientStream client = new NamedPipeClientStream(hostName, pipeName, PipeDirection.InOut);
-            // Waits at most 1200 ms for the server; after that a TimeoutException is thrown.
-            client.Connect(1200);
-            CommonNetworking.StreamString ss = new CommonNetworking.StreamString(client);
-
-            // The handshake reply is sent only after the server's challenge arrives.
-            if (ss.ReadString() == "Password")
+            // Closed on every path, also when the exchange fails.
+            using (NamedPipeClientStream client = new NamedPipeClientStream(hostName, pipeName, PipeDirection.InOut))
             {
-                ss.WriteString("YOUR_HANDSHAKE_SECRET");
-            }
+                // Waits at most 1200 ms for the server; after that a TimeoutException is thrown.
+                client.Connect(1200);
+                CommonNetworking.StreamString ss = new CommonNetworking.StreamString(client);
 
-            if (message != null && message.Length > 0)
-            {
-                ss.WriteString(message);
-                message = "";
-            }
-            // This marker ends the request; the reply then runs until the server sends the same
-            // marker.
-            ss.WriteString("EndofMessage");
-            
-            string incommingMessage = "";
-
-            do
-            {
-                incommingMessage = ss.ReadString();
-                if (incommingMessage.Length > 0 && incommingMessage != "EndofMessage")
+                // The handshake reply is sent only after the server's challenge arrives.
+                if (ss.ReadString() == "Password")
                 {
-                    OnDataReceived(ToObject(incommingMessage), null);
+                    ss.WriteString("YOUR_HANDSHAKE_SECRET");
                 }
-            }
-            while (incommingMessage != "EndofMessage");
+
+                if (message != null && message.Length > 0)
+                {
+                    ss.WriteString(message);
+                    message = "";
+                }
+                // This marker ends the request; the reply then runs until the server sends the same
+                // marker.
+                ss.WriteString("EndofMessage");
             
-            client.Close();
+                string incommingMessage = "";
+
+                do
+                {
+                    incommingMessage = ss.ReadString();
+                    if (incommingMessage.Length > 0 && incommingMessage != "EndofMessage")
+                    {
+                        OnDataReceived(ToObject(incommingMessage), null);
+                    }
+                }
+                while (incommingMessage != "EndofMessage");
+            
+                client.Close();
+            }
         }
 
        

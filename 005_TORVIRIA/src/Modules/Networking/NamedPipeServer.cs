@@ -146,21 +146,32 @@ namespace TORVIRIA.Modules.Networking
                     streamString.WriteString("EndofMessage");
 
                 }
-
-                this.ServerStream.Close();
-                this.ServerStream.Dispose();
             }
             catch
             {
                 // Catch the IOException raised if the pipe is broken or disconnected.
                 ;
             }
+            finally
+            {
+                // Closed on every path, so Start can make the next instance; Stop may have
+                // cleared the field meanwhile.
+                NamedPipeServerStream ExchangedStream = this.ServerStream;
+                if (ExchangedStream != null)
+                {
+                    ExchangedStream.Close();
+                    ExchangedStream.Dispose();
+                }
+            }
 
 
 
 
-            // Wait for the next client.
-            Start();
+            // Wait for the next client, unless Stop was called during the exchange.
+            if (this.ServerStream != null)
+            {
+                Start();
+            }
         }
     }
 }

@@ -30,46 +30,50 @@ namespace TORVIRIA.Modules.Networking
 
         public void SendAndReceive()
         {
-            Socket TcpSocket = new Socket(AddressFamily.InterNetwork,
+            // The socket is closed on every path, also when the exchange fails; the stream does not
+            // own it.
+            using (Socket TcpSocket = new Socket(AddressFamily.InterNetwork,
                                       SocketType.Stream,
-                                      ProtocolType.Tcp);
-            // Connect throws if nothing is listening; SendData does not catch this, unlike the
-            // pipe client.
-            TcpSocket.Connect(hostName, port);
-            NetworkStream stream = new NetworkStream(TcpSocket);
-            CommonNetworking.StreamString ss = new StreamString(stream);
-
-            if (ss.ReadString() == "Password")
+                                      ProtocolType.Tcp))
             {
-                ss.WriteString("YOUR_HANDSHAKE_SECRET");
-            }
+                // Connect throws if nothing is listening; SendData does not catch this, unlike the
+                // pipe client.
+                TcpSocket.Connect(hostName, port);
+                NetworkStream stream = new NetworkStream(TcpSocket);
+                CommonNetworking.StreamString ss = new StreamString(stream);
 
-            if (message != null && message.Length > 0)
-            {
-                ss.WriteString(message);
-                message = "";
-            }
-            // Sent even when the message is empty, so the server always sees the end of the
-            // request.
-            ss.WriteString("EndofMessage");
-
-            string incommingMessage = "";
-
-            do
-            {
-                incommingMessage = ss.ReadString();
-                if (incommingMessage.Length > 0 && incommingMessage != "EndofMessage")
+                if (ss.ReadString() == "Password")
                 {
-                    OnDataReceived(ToObject(incommingMessage), null);
+                    ss.WriteString("YOUR_HANDSHAKE_SECRET");
                 }
-            }
-            while (incommingMessage != "EndofMessage");
+
+                if (message != null && message.Length > 0)
+                {
+                    ss.WriteString(message);
+                    message = "";
+                }
+                // Sent even when the message is empty, so the server always sees the end of the
+                // request.
+                ss.WriteString("EndofMessage");
+
+                string incommingMessage = "";
+
+                do
+                {
+                    incommingMessage = ss.ReadString();
+                    if (incommingMessage.Length > 0 && incommingMessage != "EndofMessage")
+                    {
+                        OnDataReceived(ToObject(incommingMessage), null);
+                    }
+                }
+                while (incommingMessage != "EndofMessage");
 
 
             
-            stream.Close();
-            TcpSocket.Disconnect(true);
-            TcpSocket.Close();
+                stream.Close();
+                TcpSocket.Disconnect(true);
+                TcpSocket.Close();
+            }
 
         }
         public void Disconnect()

@@ -55,54 +55,48 @@ namespace TORVIRIA.Modules.Networking
         /// </summary>
         public void Start(ResultCalculationEventArgs ResultCalculation)
         {
-            //Server connection aktzeptieren...
-            //Accept a TCP connection on the server
-
-            ServerSocketNetworkStream = ServerSocketListener.AcceptTcpClient().GetStream();
-
-            CommonNetworking.StreamString ss = new CommonNetworking.StreamString(ServerSocketNetworkStream);
-            ss.WriteString("Password");
-
-
-            if (ss.ReadString() == "YOUR_HANDSHAKE_SECRET")
+            // Each pass serves one client; the next client is accepted in the next pass.
+            do
             {
-                string message = "";
-                string IncommingMessage = "";
-                do
-                {
-                    message += IncommingMessage;
-                    IncommingMessage = ss.ReadString();
-                }
-                while (IncommingMessage != "EndofMessage");
+                //Server connection aktzeptieren...
+                //Accept a TCP connection on the server
 
-                Object Result = null;
-                // The callback sets Result through its out parameter; null means only the end
-                // marker is sent back.
-                ResultCalculation(ToObject(message), out Result);
-                if (Result != null)
-                {
-                    ss.WriteString(ToString(Result));
-                }
-                ss.WriteString("EndofMessage");
+                ServerSocketNetworkStream = ServerSocketListener.AcceptTcpClient().GetStream();
 
+                CommonNetworking.StreamString ss = new CommonNetworking.StreamString(ServerSocketNetworkStream);
+                ss.WriteString("Password");
+
+
+                if (ss.ReadString() == "YOUR_HANDSHAKE_SECRET")
+                {
+                    string message = "";
+                    string IncommingMessage = "";
+                    do
+                    {
+                        message += IncommingMessage;
+                        IncommingMessage = ss.ReadString();
+                    }
+                    while (IncommingMessage != "EndofMessage");
+
+                    Object Result = null;
+                    // The callback sets Result through its out parameter; null means only the end
+                    // marker is sent back.
+                    ResultCalculation(ToObject(message), out Result);
+                    if (Result != null)
+                    {
+                        ss.WriteString(ToString(Result));
+                    }
+                    ss.WriteString("EndofMessage");
+
+                }
+
+
+
+                ServerSocketNetworkStream.Close();
             }
-
-
-
-            ServerSocketNetworkStream.Close();
-            
-
             #region " #Disconnect Process "
-
-            // Start then calls itself once for every client, so each connection adds one level of
-            // stack depth.
             // Stops after this client when Disconnect or the worker's cancellation was asked for.
-            if (!DisconnectRequested && (BThread == null || !BThread.CancellationPending))
-            {
-                //accept the next client
-                Start(ResultCalculation);
-
-            }
+            while (!DisconnectRequested && (BThread == null || !BThread.CancellationPending));
             #endregion
         }
 

@@ -543,12 +543,13 @@ namespace TORVIRIA.Modules.Printing {
 
         public static bool HasPrinters() {
             // Only queues of the local print server are counted.
-            LocalPrintServer locServer = new LocalPrintServer();        
-            PrintQueueCollection locPrintQueues = locServer.GetPrintQueues();
-            if (locPrintQueues == null || locPrintQueues.Count() < 1) {
-                return false;
-            } else {
-                return true;
+            using (LocalPrintServer locServer = new LocalPrintServer())
+            using (PrintQueueCollection locPrintQueues = locServer.GetPrintQueues()) {
+                if (locPrintQueues == null || locPrintQueues.Count() < 1) {
+                    return false;
+                } else {
+                    return true;
+                }
             }
 
         }

@@ -34,7 +34,10 @@ namespace TORVIRIA.Modules.Update {
                 request.Method = "HEAD"; //get only the head
                 // GetResponse throws for 4xx and 5xx codes, so those reach the catch rather than
                 // this comparison.
-                int response = (int)(request.GetResponse() as HttpWebResponse).StatusCode; //will throw an excaption if there is not response
+                int response;
+                // Closing the response hands its connection back for the next check.
+                using (HttpWebResponse answer = request.GetResponse() as HttpWebResponse)
+                    response = (int)answer.StatusCode; //will throw an excaption if there is not response
                 // Codes 100 to 399 count as valid, so a redirect is treated as an answering
                 // address.
                 if (response >= 100 && response < 400) //informational, successfull or redirection

@@ -215,6 +215,7 @@ namespace TORVIRIA.GUI.WPF.Controls
             backgroundWorker = new System.ComponentModel.BackgroundWorker();
 
             this.StartTime = DateTime.Now;
+            DT.Interval = new TimeSpan(0, 0, 1);
             DT.Start();
             this.CancelButton.IsEnabled = this.IsCancelEnabled;
             ShowWaitDialog();
@@ -245,8 +246,7 @@ namespace TORVIRIA.GUI.WPF.Controls
         private static Action EmptyDelegate = delegate() { };
 
         /// <summary>
-        /// The first report stops the fake animation and switches the bar to a 0..100 percentage
-        /// scale. Only the first report does this, while the bar is still indeterminate.
+        /// A report stops the fake animation and puts the bar on a 0..100 percentage scale.
         /// </summary>
         private void backgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {

@@ -796,8 +796,8 @@ namespace TORVIRIA.GUI.WPF.Controls
 	
 				// A seven-character "#RRGGBB" value is parsed directly; for example "#FF8000"
 				// gives (255,128,0). Any other form is passed to ColorTranslator.FromHtml. An
-				// empty string throws on Substring.
-				if (Color.Substring(0, 1) == "#" && Color.Length == 7)
+				// empty string gives Color.Empty.
+				if (Color.StartsWith("#") && Color.Length == 7)
 					_ResultColor = System.Drawing.Color.FromArgb(int.Parse(Color.Substring(1, 2), System.Globalization.NumberStyles.HexNumber), int.Parse(Color.Substring(3, 2), System.Globalization.NumberStyles.HexNumber), int.Parse(Color.Substring(5, 2), System.Globalization.NumberStyles.HexNumber));
 				else
 					_ResultColor = System.Drawing.ColorTranslator.FromHtml(Color);
@@ -849,10 +849,10 @@ namespace TORVIRIA.GUI.WPF.Controls
 					{
 	
 						CheckListItem Item = this.Find(Row[ColumnIndexCaption].ToString());
-						// When Find returns null, this whole condition is false and the row is
-						// added as a new item. Only existing items found by caption are updated,
-						// with the row as their new Data.
-						if (Item != null || SynchronizedItems.Contains(Item))
+						// An existing item found by caption is updated once, with the row as its
+						// new Data; a row with no such item, or a second row with that caption,
+						// is added as a new item.
+						if (Item != null && !SynchronizedItems.Contains(Item))
 						{
 							Item.Data = Row;
 							if (ColumnIndexColor != -1)

@@ -46,6 +46,7 @@ namespace TORVIRIA.GUI.WPF.Controls
             InitializeComponent();
 
             Loaded += ColorPicker_Loaded;
+            Unloaded += ColorPicker_Unloaded;
         }
 
         public Color SelectedColor
@@ -156,10 +157,13 @@ namespace TORVIRIA.GUI.WPF.Controls
 
         /// <summary>
         /// Change listeners are attached only on Loaded, so values set before Loaded take effect
-        /// through the forced call below.
+        /// through the forced call below; the list is filled first, so that call can select in it.
         /// </summary>
         private void ColorPicker_Loaded(object sender, RoutedEventArgs e)
         {
+            cbColor.DataContext = DisplayedColors;
+            AddDefaultColorsToDisplayedIfRequired();
+
             SelectedColorDependencyPropertyDescriptor =
                 DependencyPropertyDescriptor.FromProperty(SelectedColorProperty, typeof(ColorPicker));
             SelectedColorDependencyPropertyDescriptor.AddValueChanged(this, SelectedColorPropertyChanged);
@@ -174,11 +178,15 @@ namespace TORVIRIA.GUI.WPF.Controls
                 SelectedColorPropertyChanged(sender, e);
             else
                 SelectedColorStringPropertyChanged(sender, e);
+        }
 
-            cbColor.DataContext = DisplayedColors;
-            
-
-            AddDefaultColorsToDisplayedIfRequired();
+        /// <summary>
+        /// Loaded attaches the listeners again, so they are removed here.
+        /// </summary>
+        private void ColorPicker_Unloaded(object sender, RoutedEventArgs e)
+        {
+            SelectedColorDependencyPropertyDescriptor.RemoveValueChanged(this, SelectedColorPropertyChanged);
+            SelectedColorStringDependencyPropertyDescriptor.RemoveValueChanged(this, SelectedColorStringPropertyChanged);
         }
 
         /// <summary>

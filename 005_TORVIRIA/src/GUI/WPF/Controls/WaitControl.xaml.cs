@@ -50,7 +50,7 @@ namespace TORVIRIA.GUI.WPF.Controls
 
         private void StartIsIndeterminateAnimation()
         {
-
+            StopIsIndeterminateAnimation();
             this.AnimationClock = new DispatcherTimer();
             // A tick every 12 ms adding 0.005 plays the eased fill up to about 90%, roughly 1800
             // ticks or 22 s, and then switches to the indeterminate bar.
@@ -80,8 +80,8 @@ namespace TORVIRIA.GUI.WPF.Controls
 
         private void StopIsIndeterminateAnimation()
         {
-            // Safe to call more than once; both the tick handler and the completion handler call
-            // it.
+            // Safe to call more than once; the tick handler, the completion handler and a new start
+            // call it.
             if (AnimationClock == null)
                 return;
 
@@ -132,6 +132,7 @@ namespace TORVIRIA.GUI.WPF.Controls
             // Show and RunAsync each reset the start time so the elapsed time counts from this
             // call.
             StartTime = DateTime.Now;
+            DT.Interval = new TimeSpan(0, 0, 1);
             DT.Start();
             CancelButton.IsEnabled = IsCancelEnabled;
             ShowWaitDialog();
@@ -163,6 +164,7 @@ namespace TORVIRIA.GUI.WPF.Controls
             backgroundWorker = new BackgroundWorker();
 
             StartTime = DateTime.Now;
+            DT.Interval = new TimeSpan(0, 0, 1);
             DT.Start();
             CancelButton.IsEnabled = IsCancelEnabled;
             ShowWaitDialog();
@@ -214,7 +216,9 @@ namespace TORVIRIA.GUI.WPF.Controls
         #region CancelButton Click
         private void CancelButton_Click(object sender, RoutedEventArgs e)
         {
-            backgroundWorker.CancelAsync();
+            // Show runs no worker of its own, and one that cannot be cancelled is left running.
+            if (backgroundWorker.WorkerSupportsCancellation)
+                backgroundWorker.CancelAsync();
         }
         #endregion
 

@@ -125,6 +125,12 @@ namespace TORVIRIA.GUI.WPF.Dialogs
         /// </summary>
         public void ErrorDialog_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
+            // An error of another thread is shown on the thread that owns this dialog.
+            if (!Dispatcher.CheckAccess())
+            {
+                Dispatcher.Invoke(new Action(() => ErrorDialog_UnhandledException(sender, e)));
+                return;
+            }
             Error = (Exception)e.ExceptionObject;
             //Betreff der Mail
             ExceptionMessage.Text = "Subject: " + DateTime.Now.ToShortDateString() + "- Bugtrack :" + System.Threading.Thread.GetDomain().FriendlyName + " " + Assembly.GetEntryAssembly().GetName().Version.ToString()

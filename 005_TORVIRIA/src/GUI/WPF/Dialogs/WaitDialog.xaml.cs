@@ -89,6 +89,7 @@ namespace TORVIRIA.GUI.WPF.Dialogs
             DT = new DispatcherTimer();
             DT.Interval = new TimeSpan(0, 0, 1); // 1 seconds
             DT.Tick += new EventHandler(DT_Tick);
+            this.Closed += delegate { DT.Stop(); };
         }
 
         void DT_Tick(object sender, EventArgs e)

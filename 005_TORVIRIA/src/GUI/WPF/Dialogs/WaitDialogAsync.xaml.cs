@@ -156,6 +156,7 @@ namespace TORVIRIA.GUI.WPF.Dialogs
             DT = new DispatcherTimer();
             DT.Interval = new TimeSpan(0, 0, 1); // 1 seconds
             DT.Tick += new EventHandler(DT_Tick);
+            this.Closed += delegate { DT.Stop(); };
             CancelButton.Click += new RoutedEventHandler(CancelButton_Click);
         }
 

@@ -85,7 +85,9 @@ namespace TORVIRIA.Modules.Printing.Internal
                 {
                     PM.ClearPages();
                     MessageBox.Show("Die Tablle ist zu groß um angezeigt zu werden, ändern Sie ggf. die Blattgröße und Seitenränder.");
-                    // This early return leaves the appended summary row in the table.
+                    // The appended summary row is taken out of the table here as well.
+                    if (PrintData is TORVIRIA.Interfaces.IDataSummary)
+                        PrintData.Rows.Remove(PrintData.Rows[PrintData.Rows.Count - 1]);
                     return;
                 }
 

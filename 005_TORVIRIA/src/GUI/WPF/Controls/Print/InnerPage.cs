@@ -43,16 +43,18 @@ namespace TORVIRIA.GUI.WPF.Controls.Print
         private double GetRemainingHeight()
         {
             // Counts only the elements already stacked in the middle row; the head and foot live
-            // in the outer grid and are not included.
+            // in the outer grid and take their height from the page before the middle row.
+            this.Measure(new Size(this.Width, this.Height));
             double sum = 0;
             foreach (UIElement d in this.Children)
                 sum += d.DesiredSize.Height;
+            double room = this.Height - (HeadContent == null ? 0 : HeadContent.DesiredSize.Height) - (FootContent == null ? 0 : FootContent.DesiredSize.Height);
 
             // Clamped to zero so an overfull page reports no room instead of a negative height.
-            if (MainContent.Height - sum < 0)
+            if (room - sum < 0)
                 return 0;
 
-            return MainContent.Height - sum;
+            return room - sum;
         }
 
         /// <summary>Adds an element to this InnerPage, if it fits in the available area.</summary>
@@ -63,7 +65,7 @@ namespace TORVIRIA.GUI.WPF.Controls.Print
             // The item is stretched to the page width before measuring, so its desired height
             // reflects the wrapping it will have on the page.
             ContentItem.Width = this.Width;
-            ContentItem.UpdateLayout();
+            ContentItem.Measure(new Size(this.Width, double.PositiveInfinity));
 
             // An item taller than the remaining height is rejected and not added; the caller is
             // expected to start a new page.
