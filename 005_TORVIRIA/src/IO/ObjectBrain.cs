@@ -16,7 +16,7 @@ namespace TORVIRIA.IO
         {
             // The parameterless constructor keys values by the entry assembly name; the entry
             // assembly is null when called from unmanaged code.
-            this.KeyPath = (Assembly.GetEntryAssembly() as Assembly).GetName().Name;
+            this.KeyPath = Assembly.GetEntryAssembly().GetName().Name;
 
             this.currentStorage = new RegistryStorage(RegistryStorage.RegistryTarget.User, @"SOFTWARE\DALVALIA\ObjectBrain", _defaultSalt);
         }

@@ -136,11 +136,11 @@ namespace TORVIRIA.GUI.WPF
             _Element.UpdateLayout();
             // Queues an empty delegate at Render priority and blocks until it runs, so pending
             // render work is processed first.
-            _Element.Dispatcher.Invoke((Action)delegate() { }, DispatcherPriority.Render);
+            _Element.Dispatcher.Invoke(delegate() { }, DispatcherPriority.Render);
         }
         public static void Render(UIElement _Element)
         {
-            _Element.Dispatcher.Invoke((Action)delegate
+            _Element.Dispatcher.Invoke(delegate
             {
                 // Measures with unlimited space so DesiredSize is the natural size, then arranges
                 // at exactly that size.

@@ -299,7 +299,7 @@ namespace TORVIRIA.Modules.Printing {
         /// </summary>
         private void InCrease(TypeSecureTextBox marginLeft) {
             // The result is written with the current culture, e.g. 2 becomes 2.1.
-            marginLeft.Text = ((double)marginLeft.GetValue() + 0.1).ToString();
+            marginLeft.Text = (marginLeft.GetValue() + 0.1).ToString();
         }
 
         /// <summary>
@@ -307,7 +307,7 @@ namespace TORVIRIA.Modules.Printing {
         /// </summary>
         private void DeCrease(TypeSecureTextBox marginLeft) {
             // Decrements by 0.1 but never below 0, e.g. 0.05 becomes 0.
-            marginLeft.Text = (double)marginLeft.GetValue() - 0.1 > 0 ? ((double)marginLeft.GetValue() - 0.1).ToString() : 0.ToString();
+            marginLeft.Text = marginLeft.GetValue() - 0.1 > 0 ? (marginLeft.GetValue() - 0.1).ToString() : 0.ToString();
         }
 
 
@@ -427,10 +427,10 @@ namespace TORVIRIA.Modules.Printing {
             Settings.SetWindowProperty("PrintDuplexId",        this.DuplexCB.SelectedIndex);
             Settings.SetWindowProperty("PrintFachId",          this.FachCB.SelectedIndex);
             Settings.SetWindowProperty("PrintOrientationId",   this.cBOrientation.SelectedIndex);
-            Settings.SetWindowProperty("PrintMarginLeft",      (double)(this.MarginLeft.GetValue()));
-            Settings.SetWindowProperty("PrintMarginRight",     (double)(this.MarginRight.GetValue()));
-            Settings.SetWindowProperty("PrintMarginTop",       (double)(this.MarginTop.GetValue()));
-            Settings.SetWindowProperty("PrintMarginBottom",    (double)(this.MarginBottom.GetValue()));
+            Settings.SetWindowProperty("PrintMarginLeft",      this.MarginLeft.GetValue());
+            Settings.SetWindowProperty("PrintMarginRight",     this.MarginRight.GetValue());
+            Settings.SetWindowProperty("PrintMarginTop",       this.MarginTop.GetValue());
+            Settings.SetWindowProperty("PrintMarginBottom",    this.MarginBottom.GetValue());
         }
 
         void window_SizeChanged(object sender, SizeChangedEventArgs e) {
