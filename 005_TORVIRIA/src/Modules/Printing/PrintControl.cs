@@ -461,7 +461,7 @@ namespace TORVIRIA.Modules.Printing {
             IsRenderingCommited = false;
         }
 
-        private void PrintPreviewCommandBinding_CanExecute_1(object sender, CanExecuteRoutedEventArgs e) {
+        private void PrintPreviewCommandBinding_CanExecute(object sender, CanExecuteRoutedEventArgs e) {
             // Preview ("Übernehmen") is enabled only while the rendered pages no longer match the
             // settings.
             e.CanExecute = !IsRenderingCommited;
@@ -476,15 +476,15 @@ namespace TORVIRIA.Modules.Printing {
             }
         }
 
-        private void PrintPreviewCommandBinding_Executed_1(object sender, ExecutedRoutedEventArgs e) {
+        private void PrintPreviewCommandBinding_Executed(object sender, ExecutedRoutedEventArgs e) {
             this.RenderTable();
         }
-        private void PrintCommandBinding_CanExecute_1(object sender, CanExecuteRoutedEventArgs e) {
+        private void PrintCommandBinding_CanExecute(object sender, CanExecuteRoutedEventArgs e) {
             // Printing is enabled only when a DataTable is set, even if pages were added through
             // AddPage.
             e.CanExecute = DataTable != null ? true : false;
         }
-        private void PrintCommandBinding_Executed_1(object sender, ExecutedRoutedEventArgs e) {
+        private void PrintCommandBinding_Executed(object sender, ExecutedRoutedEventArgs e) {
             // Rendering first makes sure FD exists and reflects the current settings.
             if (!IsRenderingCommited) {
                 this.RenderTable();
@@ -569,7 +569,7 @@ namespace TORVIRIA.Modules.Printing {
         /// </summary>
         private void OnDataChanged(object sender, EventArgs e) {
             if (DataTable != null) {
-                PrintPreviewCommandBinding_Executed_1(sender, null);
+                PrintPreviewCommandBinding_Executed(sender, null);
             }
         }
 
