@@ -173,21 +173,21 @@ namespace TORVIRIA.Data.ODBC.Querier.Formulare
         {
             // When the option is off, the file is saved either to the SaveToFile path (DirectMode
             // only) or to an empty path.
-            if (!(bool)OpenWithoutSave.IsChecked)
+            if (!OpenWithoutSave.IsChecked)
             {
                 if (App.Arguments.IsSet("SaveToFile") && App.Arguments.IsSet("DirectMode"))
                 {
-                    Excel.SaveToFile(ResultSet, (bool)SaveOpen.IsChecked, App.Arguments["SaveToFile"]);
+                    Excel.SaveToFile(ResultSet, SaveOpen.IsChecked, App.Arguments["SaveToFile"]);
                 }
                 else
                 {
 
-                    Excel.SaveToFile(ResultSet, (bool)SaveOpen.IsChecked, "");
+                    Excel.SaveToFile(ResultSet, SaveOpen.IsChecked, "");
                 }
             }
 
             else
-                Excel.SaveToFile(ResultSet, (bool)SaveOpen.IsChecked, System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + string.Format("\\TORVIRIA.Data.ODBC.Querier\\{0:yyyy-MM-dd}_{1}.xltx", DateTime.Now, TORVIRIA.IO.File.GetCleanStr(this.DataElement.Caption)));
+                Excel.SaveToFile(ResultSet, SaveOpen.IsChecked, System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + string.Format("\\TORVIRIA.Data.ODBC.Querier\\{0:yyyy-MM-dd}_{1}.xltx", DateTime.Now, TORVIRIA.IO.File.GetCleanStr(this.DataElement.Caption)));
             // Closes only in an unattended DirectMode run, which ends the automated export.
             if (App.Arguments.IsSet("CloseWindowOnSaved") && App.Arguments.IsSet("DirectMode"))
             { this.Close(); }
@@ -198,7 +198,7 @@ namespace TORVIRIA.Data.ODBC.Querier.Formulare
         }
         private void btnExport_Click(object sender, RoutedEventArgs e)
         {
-            if ((bool)ReSelect.IsChecked)
+            if (ReSelect.IsChecked)
             {
                 Select();
                 // Set after Select starts; the completion callback runs later on the UI thread, so
@@ -226,19 +226,19 @@ namespace TORVIRIA.Data.ODBC.Querier.Formulare
         {
             if (App.Arguments.IsSet("DirectMode"))
                 return;
-            Settings.Current.SelectionExport = (bool)ReSelect.IsChecked;
+            Settings.Current.SelectionExport = ReSelect.IsChecked;
         }
         private void SaveOpen_Checked(object sender, RoutedEventArgs e)
         {
             if (App.Arguments.IsSet("DirectMode"))
                 return;
-            Settings.Current.OpenAfterSave = (bool)SaveOpen.IsChecked;
+            Settings.Current.OpenAfterSave = SaveOpen.IsChecked;
         }
         private void OpenWithoutSave_Checked(object sender, RoutedEventArgs e)
         {
             if (App.Arguments.IsSet("DirectMode"))
                 return;
-            Settings.Current.OpenViaTemp = (bool)OpenWithoutSave.IsChecked;
+            Settings.Current.OpenViaTemp = OpenWithoutSave.IsChecked;
         }
     }
 }
