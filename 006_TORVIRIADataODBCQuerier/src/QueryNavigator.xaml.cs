@@ -477,7 +477,7 @@ namespace TORVIRIA.Data.ODBC.Querier
         {
         }
 
-        private void Hyperlink_Click_1(object sender, RoutedEventArgs e)
+        private void Update_Click(object sender, RoutedEventArgs e)
         {
             MessageBox.Show(
                 "Die Updatesuche beginnt jetzt, Sie werden im Hauptfenster informiert, falls ein Update ermittelt wurde.",
