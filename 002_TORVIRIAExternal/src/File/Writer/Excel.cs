@@ -447,18 +447,14 @@ namespace TORVIRIA.External.File.Writer
                     else if (row[column] is double ||
                         row[column] is int ||
                          row[column] is decimal ||
-                         row[column] is double ||
                          row[column] is float ||
-                        row[column] is decimal ||
                         row[column] is Int16 ||
-                        row[column] is Int32 ||
                         row[column] is Int64 ||
                         row[column] is SByte ||
                         row[column] is UInt16 ||
                         row[column] is UInt32 ||
                         row[column] is UInt64 ||
-                        row[column] is Byte ||
-                        row[column] is UInt32)
+                        row[column] is Byte)
                     {
                         // All numeric types are stored as double, so 64-bit values above 2^53 and
                         // decimals lose precision.
@@ -470,7 +466,7 @@ namespace TORVIRIA.External.File.Writer
                         cell.SetCellValue((NPOI.SS.UserModel.IRichTextString)row[column]);
                         cell.SetCellType(NPOI.SS.UserModel.CellType.String);
                     }
-                    else if (row[column] is String || row[column] is string)
+                    else if (row[column] is string)
                     {
                         cell.SetCellValue(Convert.ToString(row[column]));
                         cell.SetCellType(NPOI.SS.UserModel.CellType.String);
